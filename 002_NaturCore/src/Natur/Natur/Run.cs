@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
+using Microsoft.Xna.Framework.Content.Pipeline;
+using Natur.RpgTools;
+using Natur.MapManager;
+using Natur.MenuManager;
+using Natur.BaseClasses;
+using Natur.Encounters;
+using Natur.Screen;
+using Natur.Utilities;
+
+
+namespace Natur
+{
+    /// <summary>
+    /// This is the main type for your game
+    /// </summary>
+    public partial class Run : Microsoft.Xna.Framework.Game
+    {
+        private void LoadMap(string fileName)
+        {
+            if (storageDevice.IsConnected)
+            {    //Open the Maps folder that our maps are in
+                IAsyncResult asyncResult = storageDevice.BeginOpenContainer("Maps", null, null);
+                asyncResult.AsyncWaitHandle.WaitOne();
+
+                //Get the folder
+                StorageContainer container = storageDevice.EndOpenContainer(asyncResult);
+
+                //Check if our file exists
+                if (container.FileExists(fileName))
+                {
+                    Stream stream = container.OpenFile(fileName, FileMode.Open);
+                    MapData data = IntermediateSerializer.Deserialize<MapData>(XmlReader.Create(stream), fileName);
+
+                    mainMap.LoadMap(data, aryEffects[2]);
+
+                    stream.Close();
+                    container.Dispose();
+
+                    UpdateAnimationView();
+                    UpdateTriggerView();
+                    UpdateMenuGraphics();
+
+                    //Play our sound effect
+                    arySounds[1].Play();
+                    gameState = GameState.Normal;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,972 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using System.Xml.Serialization;
+
+
+using Microsoft.Win32;
+
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Storage;
+using Microsoft.Xna.Framework.Media;
+
+using GameComponents;
+
+namespace Natur
+{
+    public partial class Run : Microsoft.Xna.Framework.Game
+    {
+        private void LoadMainMenu()
+        {
+            aryTextures[0] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkPurple");
+            aryTextures[1] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkGray");
+            aryTextures[2] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLightGray");
+            aryTextures[3] = mainMenuManager.Load<Texture2D>(@"Textures\MenuMediumBlue");
+            aryTextures[4] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBlueGray");
+            aryTextures[5] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimation");
+            aryTextures[6] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationFrame");
+            aryTextures[7] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationStructure");
+            aryTextures[MENU_ADD_LOCATION] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddLocation");
+            aryTextures[MENU_ADD_SPAWN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddSpawn");
+            aryTextures[MENU_ADD_RELAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddRelay");
+            aryTextures[MENU_PAINT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPaint");
+            aryTextures[MENU_PIN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPin");
+            aryTextures[MENU_UNPIN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuUnpin");
+            aryTextures[MENU_VERTEX_SNAP] = mainMenuManager.Load<Texture2D>(@"Textures\MenuVertexSnap");
+            aryTextures[MENU_LINK_RELAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLinkRelay");
+            aryTextures[MENU_BOUND_BOX] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBoundBox");
+            aryTextures[MENU_BOUND_SPHERE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBoundSphere");
+            aryTextures[MENU_ADD_BOUND] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddBound");
+            aryTextures[8] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddStructure");
+            aryTextures[MENU_ADD_INTERACTIVE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddInteractive");
+            aryTextures[MENU_BASE_WALL] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddWall");
+            aryTextures[MENU_BASE_CONE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddCone");
+            aryTextures[MENU_BASE_CYLINDER] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddCylinder");
+            aryTextures[MENU_BASE_BOX] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddBox");
+            aryTextures[MENU_BASE_SPHERE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddSphere");
+            aryTextures[9] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddLight");
+            aryTextures[MENU_ADD_DIRECT_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddDirectLight");
+            aryTextures[MENU_BAKE_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBakeLight");
+            aryTextures[MENU_SCALE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuScale");
+            aryTextures[MENU_ARROW_UP] = mainMenuManager.Load<Texture2D>(@"Textures\MenuArrowUp");
+            aryTextures[MENU_ARROW_DOWN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuArrowDown");
+            aryTextures[MENU_ARROW_LEFT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuArrowLeft");
+            aryTextures[MENU_ARROW_RIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuArrowRight");
+            aryTextures[MENU_MINUS] = mainMenuManager.Load<Texture2D>(@"Textures\MenuMinus");
+            aryTextures[MENU_PLUS] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPlus");
+            aryTextures[MENU_COMMAND] = mainMenuManager.Load<Texture2D>(@"Textures\MenuCommand");
+            aryTextures[MENU_CONTINUOUS] = mainMenuManager.Load<Texture2D>(@"Textures\MenuContinuous");
+            aryTextures[MENU_PROXIMITY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuProximity");
+            aryTextures[MENU_LAYER_CONSTRUCTION] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLayerConstruction");
+            aryTextures[MENU_LAYER_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLayerLight");
+            aryTextures[MENU_LAYER_LOCATION] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLayerLocation");
+            aryTextures[MENU_LAYER_BOUND] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLayerBound");
+            aryTextures[MENU_EYE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuEye");
+            aryTextures[MENU_WND_ARROW_RIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuWndArrowRight");
+            aryTextures[MENU_WND_ARROW_DOWN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuWndArrowDown");
+            aryTextures[MENU_DELETE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDelete");
+            aryTextures[MENU_ABOUT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAbout");
+            aryTextures[MENU_GUIDE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuGuide");
+            aryTextures[MENU_QUICK_GUIDE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuQuickGuide");
+            aryTextures[MENU_PALETTE_1] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPalette1");
+            aryTextures[MENU_PALETTE_2] = mainMenuManager.Load<Texture2D>(@"Textures\MapPalette2");
+            aryTextures[MENU_PLAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPlay");
+            aryTextures[MENU_PAUSE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuPause");
+            aryTextures[MENU_STOP] = mainMenuManager.Load<Texture2D>(@"Textures\MenuStop");
+
+            // Initialize rendertargets
+            aryRenderTargets[0] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
+            aryRenderTargets[1] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
+
+            #region Initialize Menu Rectangles
+
+            Rectangle miniRectangle = new Rectangle( 0, 0, (int) ( safeArea.Width * .1f ),
+                (int) ( safeArea.Height * .03f ) );
+            Rectangle microRectangle = new Rectangle( 0, 0, (int) ( safeArea.Width * .03f ),
+                (int) ( safeArea.Height * .05f ) );
+
+            #endregion
+
+            #region MapManager HUD Windows
+            #region Initialize HUD
+
+            hudMapManager = new HUD( spriteBatch, new Rectangle( safeArea.X, safeArea.Y, safeArea.Width, (int)( 0.15f * safeArea.Height ) ), MENU_BAKE_LIGHT);
+
+            #endregion
+            #region Initialize Windows
+
+            hudMapManager.CreateWindow( "System", hudMapManager.Rect.Width, hudMapManager.Rect.Height, 2, 
+                Alignment.NONE, Alignment.NONE );
+
+            // Background image
+            hudMapManager[ "System" ].CreateImageField( "Background", aryEffects[ 0 ], aryTextures[ 1 ],
+                hudMapManager[ "System" ].WndRect.Width, hudMapManager[ "System" ].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false );
+            hudMapManager["System"].CreateImageField("ToggleVCT", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+                microRectangle.Width, (int)( GRID_MAJOR * microRectangle.Height ), Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+
+            hudMapManager.CreateWindow( "Main", (int)( 0.15f * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+                MENU_BAKE_LIGHT, Alignment.LEFT, Alignment.CENTER );
+
+            // Background image
+            hudMapManager["Main"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+                hudMapManager["Main"].WndRect.Width, hudMapManager["Main"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // File title
+            hudMapManager[ "Main" ].CreateTextField( "Title", aryEffects[ 0 ], aryFonts[ 1 ],
+                "File", Color.White, Alignment.CENTER, Alignment.NONE, false );
+            hudMapManager[ "Main" ].ModifyField( "Title", new Vector2(hudMapManager["Main"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1 ));
+            hudMapManager["Main"].LineBorder = MENU_BAKE_LIGHT;
+            hudMapManager["Main"].EnableLineTrack = true;
+            // Load
+            hudMapManager["Main"].CreateCustomField("Load", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "Load", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            // Save
+            hudMapManager["Main"].CreateCustomField("Save", aryEffects[0], aryTextures[1],
+                (int)(0.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "Save", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Main"].NewLine();
+            // Export
+            hudMapManager["Main"].CreateCustomField("Export", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "Export", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            // About
+            hudMapManager["Main"].CreateCustomField("About", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "About", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Main"].NewLine();
+            // Exit
+            hudMapManager["Main"].CreateCustomField("Exit", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "Exit", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            // Help
+            hudMapManager["Main"].CreateCustomField("Help", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
+                aryFonts[1], "Help", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+
+            hudMapManager.CreateWindow("Sectors", (int)(0.15f * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+                MENU_ARROW_DOWN, Alignment.BEFORE_CENTER, Alignment.CENTER);
+
+            // Background image
+            hudMapManager["Sectors"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+                hudMapManager["Sectors"].WndRect.Width, hudMapManager["Sectors"].WndRect.Height, 
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Sectors title
+            hudMapManager["Sectors"].CreateTextField( "Title", aryEffects[0], aryFonts[1], "Sectors",
+                Color.White, Alignment.CENTER, Alignment.NONE, false);
+            hudMapManager["Sectors"].ModifyField("Title", new Vector2(hudMapManager["Sectors"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
+            // New sector
+            hudMapManager["Sectors"].CreateCustomField("NewSector", aryEffects[0], aryTextures[1], Color.White, 2,
+                aryFonts[1], "New Sector", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            // Is visible
+            hudMapManager["Sectors"].CreateCustomField("IsVisible", aryEffects[0], aryTextures[1], Color.White, 2,
+                aryFonts[1], "Is Visible", Color.White, Alignment.RIGHT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            // Vertices
+            hudMapManager["Sectors"].CreateTextField("VerticesTitle", aryEffects[0], aryFonts[1], "Vertex Buffer Size: ",
+                Color.White, Alignment.LEFT, Alignment.CENTER, false);
+            hudMapManager["Sectors"].CreateTextField("Vertices", aryEffects[0], aryFonts[1], "0 MB",
+                Color.White, Alignment.RIGHT, Alignment.CENTER, false);
+            // Current sector
+            hudMapManager["Sectors"].CreateImageField("Previous", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+                (int)(0.5f * microRectangle.Width), (int)(0.5f * microRectangle.Height),
+                Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+            hudMapManager["Sectors"].CreateTextField("Current", aryEffects[0], aryFonts[1], "0",
+                Color.White, Alignment.CENTER, Alignment.RIGHT, false);
+            hudMapManager["Sectors"].CreateImageField("Next", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+                hudMapManager["Sectors"]["Previous"].DrawRect.Width, hudMapManager["Sectors"]["Previous"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+
+            hudMapManager.CreateWindow("Simulation", (int)(GRID_MAJOR * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+                5, Alignment.CENTER, Alignment.CENTER );
+
+            // Background image
+            hudMapManager["Simulation"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+                hudMapManager["Simulation"].WndRect.Width, hudMapManager["Simulation"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Simulation title
+            hudMapManager["Simulation"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Simulation",
+                Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false);
+            hudMapManager["Simulation"].ModifyField("Title", new Vector2(hudMapManager["Simulation"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
+            // Start
+            hudMapManager["Simulation"].CreateCustomField("Start", aryEffects[0], aryTextures[1], Color.White, 2,
+                aryFonts[1], "Start", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            // Bottom message
+            hudMapManager["Simulation"].CreateTextField("StatusTitle", aryEffects[0], aryFonts[1], "Status: ",
+                Color.White, Alignment.LEFT, Alignment.RIGHT, false);
+            hudMapManager["Simulation"].CreateTextField("Status", aryEffects[0], aryFonts[1], "Normal",
+                Color.White, Alignment.AFTER_LEFT, Alignment.RIGHT, false);
+            // GC
+            hudMapManager["Simulation"].CreateTextField("GCTitle", aryEffects[0], aryFonts[1], "GC: ",
+                Color.White, Alignment.CENTER, Alignment.RIGHT, false);
+            hudMapManager["Simulation"].CreateTextField("GC", aryEffects[0], aryFonts[1], " ",
+                Color.White, Alignment.AFTER_CENTER, Alignment.RIGHT, false);
+
+            hudMapManager.CreateWindow("ObjectInfo", (int)( GRID_MAJOR * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+                5, Alignment.RIGHT, Alignment.CENTER );
+
+            // Background image
+            hudMapManager["ObjectInfo"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+                hudMapManager["ObjectInfo"].WndRect.Width, hudMapManager["ObjectInfo"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Properties title
+            hudMapManager["ObjectInfo"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Properties",
+                Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false );
+            hudMapManager["ObjectInfo"].ModifyField("Title", new Vector2(hudMapManager["ObjectInfo"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
+
+            #region Miscellaneous Windows
+
+            #region Guide
+            
+            hudMapManager.CreateWindow("Guide", (int)(0.75f * safeArea.Width), (int)(0.75f * safeArea.Height), 
+                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.NONE );
+            hudMapManager["Guide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
+            hudMapManager["Guide"].IsVisible = false;
+            hudMapManager["Guide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_GUIDE],
+                hudMapManager["Guide"].WndRect.Width, hudMapManager["Guide"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #region About
+
+            hudMapManager.CreateWindow("About", (int) ( 0.75f * safeArea.Width ), (int) ( 0.75f * safeArea.Height ), 
+                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.NONE );
+            hudMapManager["About"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
+            hudMapManager["About"].IsVisible = false;
+            hudMapManager["About"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_ABOUT],
+                hudMapManager["About"].WndRect.Width, hudMapManager["About"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #region Quick Guide
+
+            hudMapManager.CreateWindow("QuickGuide", (int) ( 0.5f * safeArea.Width ), (int) ( 0.6f * safeArea.Height ), 
+                MENU_VERTEX_SNAP, Alignment.RIGHT, Alignment.NONE );
+            hudMapManager["QuickGuide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
+            hudMapManager["QuickGuide"].IsVisible = false;
+            hudMapManager["QuickGuide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_QUICK_GUIDE],
+                hudMapManager["QuickGuide"].WndRect.Width, hudMapManager["QuickGuide"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #region Message
+
+            hudMapManager.CreateWindow("Message", (int) ( 0.5f * safeArea.Width ), (int) ( 0.5f * safeArea.Height ), 
+                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.NONE );
+            hudMapManager["Message"].WndRect.Y = safeArea.Y + 2 * hudMapManager.Rect.Height;
+            hudMapManager["Message"].IsVisible = false;
+            hudMapManager["Message"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudMapManager["Message"].WndRect.Width, hudMapManager["Message"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+            hudMapManager[ "Message" ].CreateTextField( "Text", aryEffects[ 0 ], aryFonts[ 2 ], " ",
+                Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false );
+            hudMapManager["Message"].CreateCustomField("Ok", aryEffects[0], aryTextures[2], Color.White, 
+                5, aryFonts[2], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Message"].CreateCustomField("Cancel", aryEffects[0], aryTextures[2], Color.White, 
+                5, aryFonts[2], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+
+            #endregion
+
+            #region Load/Save
+
+            hudMapManager.CreateWindow("File", (int)(0.5f * safeArea.Width), (int)(0.5f * safeArea.Height),
+                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.NONE);
+            hudMapManager["File"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
+            hudMapManager["File"].IsVisible = false;
+            hudMapManager["File"].LineBorder = 5;
+            hudMapManager["File"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudMapManager["File"].WndRect.Width, hudMapManager["File"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false);
+            hudMapManager["File"].CreateTextField("Title", aryEffects[0], aryFonts[2], " ",
+                Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false);
+            hudMapManager["File"].CreateCustomField("Ok", aryEffects[0], aryTextures[2], Color.White,
+                5, aryFonts[2], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["File"].CreateCustomField("Cancel", aryEffects[0], aryTextures[2], Color.White,
+                5, aryFonts[2], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+
+            #endregion
+            #endregion
+
+            #endregion
+            #endregion
+            #region View HUD Windows
+
+            // Initialize HUD
+            hudView = new HUD(spriteBatch, new Rectangle(safeArea.X, hudMapManager.Rect.Y + hudMapManager.Rect.Height,
+                (int)(0.125f * safeArea.Width), (int)(0.125f * safeArea.Height)), 0);
+
+            // Main window
+            hudView.CreateWindow("Main", hudView.Rect.Width, hudView.Rect.Height,
+                MENU_BAKE_LIGHT, Alignment.CENTER, Alignment.CENTER);
+            // Background image
+            hudView["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudView.Rect.Width, hudView.Rect.Height, Color.White,
+                Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudView["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Viewing",
+                Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
+            hudView["Main"].EnableLineTrack = true;
+            hudView["Main"].LineBorder = MENU_BAKE_LIGHT;
+            hudView["Main"].NewLine(MENU_BAKE_LIGHT);
+            // Layers
+            hudView["Main"].CreateImageField(MapManager.LayerType.Construction.ToString(), aryEffects[0], aryTextures[MENU_LAYER_CONSTRUCTION],
+                (int)(0.55f * microRectangle.Width), (int)(0.55f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField(MapManager.LayerType.Bound.ToString(), aryEffects[0], aryTextures[MENU_LAYER_BOUND],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField(MapManager.LayerType.Light.ToString(), aryEffects[0], aryTextures[MENU_LAYER_LIGHT],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField(MapManager.LayerType.Location.ToString(), aryEffects[0], aryTextures[MENU_LAYER_LOCATION],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].NewLine();
+            // Visibility toggles
+            hudView["Main"].CreateImageField("VisibleConstruction", aryEffects[0], aryTextures[MENU_EYE],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField("VisibleBound", aryEffects[0], aryTextures[MENU_EYE],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField("VisibleLight", aryEffects[0], aryTextures[MENU_EYE],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudView["Main"].CreateImageField("VisibleLocation", aryEffects[0], aryTextures[MENU_EYE],
+                hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"]["VisibleConstruction"].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            // Window toggles
+            hudView.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
+                2, Alignment.LEFT, Alignment.LEFT);
+            hudView["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_EYE],
+                hudView["System"].WndRect.Width, hudView["System"].WndRect.Height,
+                Color.White, Alignment.LEFT, Alignment.LEFT, true);
+
+            #endregion
+            #region Construction HUD Windows
+
+            // Initialize HUD
+            hudConstruction = new HUD(spriteBatch, new Rectangle(safeArea.X, hudView.Rect.Y + hudView.Rect.Height,
+                (int)(0.125f * safeArea.Width), (int)(0.4f * safeArea.Height)), 0);
+
+            // Main window
+            hudConstruction.CreateWindow("Main", hudConstruction.Rect.Width, hudConstruction.Rect.Height,
+                MENU_BAKE_LIGHT, Alignment.CENTER, Alignment.CENTER);
+            // Background image
+            hudConstruction["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudConstruction.Rect.Width, hudConstruction.Rect.Height, Color.White,
+                Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudConstruction["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Construction",
+                Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
+            hudConstruction["Main"].EnableLineTrack = true;
+            hudConstruction["Main"].LineBorder = MENU_BAKE_LIGHT;
+            hudConstruction["Main"].NewLine(MENU_BAKE_LIGHT);
+            // Tools
+            hudConstruction["Main"].CreateImageField("Paint", aryEffects[0], aryTextures[MENU_PAINT],
+                (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("Pin", aryEffects[0], aryTextures[MENU_PIN],
+                hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("Unpin", aryEffects[0], aryTextures[MENU_UNPIN],
+                hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("VertexSnap", aryEffects[0], aryTextures[MENU_VERTEX_SNAP],
+                hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("Link", aryEffects[0], aryTextures[MENU_LINK_RELAY],
+                hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].NewLine();
+            // Bounds
+            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Box.ToString(), aryEffects[0], aryTextures[MENU_BOUND_BOX],
+                (int)(.75f * microRectangle.Width), (int)(.75f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Sphere.ToString(), aryEffects[0], aryTextures[MENU_BOUND_SPHERE],
+                hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Width, hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("AddBound", aryEffects[0], aryTextures[MENU_ADD_BOUND],
+                hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Width, hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].NewLine();
+            // Locations
+            hudConstruction["Main"].CreateImageField("AddLocation", aryEffects[0], aryTextures[MENU_ADD_LOCATION],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("AddSpawn", aryEffects[0], aryTextures[MENU_ADD_SPAWN],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("AddRelay", aryEffects[0], aryTextures[MENU_ADD_RELAY],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].NewLine();
+            // Structures
+            hudConstruction["Main"].CreateImageField("AddStructure", aryEffects[0], aryTextures[8],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("AddInteractive", aryEffects[0], aryTextures[MENU_ADD_INTERACTIVE],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].NewLine();
+            // Lights
+            hudConstruction["Main"].CreateImageField("AddLight", aryEffects[0], aryTextures[9],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudConstruction["Main"].CreateImageField("BakeLight", aryEffects[0], aryTextures[MENU_BAKE_LIGHT],
+                microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            // Window toggles
+            hudConstruction.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
+                2, Alignment.LEFT, Alignment.LEFT);
+            hudConstruction["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_LAYER_CONSTRUCTION],
+                hudConstruction["System"].WndRect.Width, hudConstruction["System"].WndRect.Height,
+                Color.White, Alignment.LEFT, Alignment.LEFT, true);
+
+            #endregion
+            #region Texture HUD Windows
+
+            // Initialize HUD
+            hudTexture = new HUD(spriteBatch, new Rectangle(safeArea.X, hudConstruction.Rect.Y + hudConstruction.Rect.Height,
+                (int)(0.125f * safeArea.Width), (int)(0.3f * safeArea.Height)), 0);
+
+            // Main window
+            hudTexture.CreateWindow("Main", hudTexture.Rect.Width, hudTexture.Rect.Height,
+                MENU_PALETTE_1, Alignment.CENTER, Alignment.CENTER);
+            // Background image
+            hudTexture["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudTexture["Main"].WndRect.Width, hudTexture["Main"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudTexture["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Textures",
+                Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
+            // Active texture
+            hudTexture["Main"].CreateImageField("ActiveTex", aryEffects[0], aryRenderTargets[0],
+                (int)(hudTexture["Main"].WndRect.Width * 0.55f), (int)(hudTexture["Main"].WndRect.Height * 0.35f),
+                Color.White, Alignment.CENTER, Alignment.LEFT, true);
+            hudTexture["Main"].Border = MENU_BAKE_LIGHT;
+            // Palette
+            hudTexture["Main"].CreateImageField("TexPreview", aryEffects[1], aryTextures[MENU_PALETTE_1],
+                (int)(hudTexture["Main"].WndRect.Width * 0.7f), (int)(hudTexture["Main"].WndRect.Height * 0.4f),
+                Color.White, Alignment.CENTER, Alignment.RIGHT, true);
+            hudTexture["Main"].CreateImageField("PreviousPalette", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+                (int)(GRID_MAJOR * microRectangle.Width), (int)(GRID_MAJOR * microRectangle.Height),
+                Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+            hudTexture["Main"].CreateImageField("NextPalette", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+                hudTexture["Main"]["PreviousPalette"].DrawRect.Width, hudTexture["Main"]["PreviousPalette"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+            // Window toggles
+            hudTexture.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
+                2, Alignment.LEFT, Alignment.LEFT);
+            hudTexture["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_PALETTE_1],
+                hudTexture["System"].WndRect.Width, hudTexture["System"].WndRect.Height,
+                Color.White, Alignment.LEFT, Alignment.LEFT, true);
+
+            #endregion
+            #region Animation Controller HUD Windows
+            #region Initialize HUD
+
+            hudAnimation = new HUD( spriteBatch, new Rectangle( safeArea.Width - (int)( 0.155f * safeArea.Width ), hudMapManager.Rect.Y + hudMapManager.Rect.Height, 
+                ( int ) ( 0.15f * safeArea.Width ), safeArea.Height - hudMapManager.Rect.Height), 0);
+            hudAnimation.IsVisible = false;
+
+            #endregion
+
+            #region Initialize Windows
+
+            #region Main
+
+            hudAnimation.CreateWindow("AnimationControl", hudAnimation.Rect.Width,
+                (int)(0.35f * hudAnimation.Rect.Height), MENU_BAKE_LIGHT, 
+                Alignment.LEFT, Alignment.LEFT );
+
+            #region Background
+
+            hudAnimation["AnimationControl"].CreateImageField("Background", aryEffects[0], aryTextures[0],
+                hudAnimation["AnimationControl"].WndRect.Width, hudAnimation["AnimationControl"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false );
+
+            #endregion
+            #region Selectors
+
+            hudAnimation["AnimationControl"].EnableLineTrack = true;
+            hudAnimation["AnimationControl"].LineBorder = 8;
+
+            // Animations
+            hudAnimation["AnimationControl"].CreateCustomField( "NewAnimation", aryEffects[ 0 ], aryTextures[ 1 ],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ 1 ], "New Animation",
+                Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
+            hudAnimation["AnimationControl"].CreateImageField("DeleteAnimation", aryEffects[0], aryTextures[MENU_DELETE],
+                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudAnimation["AnimationControl"].NewLine();
+
+            // Frames
+            hudAnimation["AnimationControl"].CreateCustomField( "NewFrame", aryEffects[ 0 ], aryTextures[ 1 ],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ 1 ], "New Frame", 
+                Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
+            hudAnimation["AnimationControl"].CreateImageField("DeleteFrame", aryEffects[0], aryTextures[MENU_DELETE],
+                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudAnimation["AnimationControl"].NewLine();
+
+            // Structures
+            hudAnimation["AnimationControl"].CreateCustomField("LinkStructure", aryEffects[0], aryTextures[1],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[1], "Link Object",
+                Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+            hudAnimation["AnimationControl"].CreateImageField("UnlinkStructure", aryEffects[0], aryTextures[MENU_DELETE],
+                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudAnimation["AnimationControl"].NewLine();
+
+            #endregion
+            #region State
+
+            hudAnimation["AnimationControl"].CreateCustomField("ApplyState", aryEffects[0], aryTextures[1],
+                (int)(.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[1], "Apply\nState",
+                Color.White, Alignment.LEFT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
+            hudAnimation["AnimationControl"].CreateCustomField("AutoState", aryEffects[0], aryTextures[1],
+                (int)(0.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[1], " Auto\nState",
+                Color.White, Alignment.AFTER_LEFT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
+            hudAnimation["AnimationControl"].NewLine();
+
+            #endregion
+            #region Playback
+
+            // Play
+            hudAnimation["AnimationControl"].CreateImageField("Play", aryEffects[0], aryTextures[MENU_PLAY],
+                (int)(0.4f * miniRectangle.Width), (int)(CAMERA_RADIUS * miniRectangle.Height), Color.White, Alignment.NONE, Alignment.NONE, true);
+            hudAnimation["AnimationControl"].CreateImageField("Pause", aryEffects[0], aryTextures[MENU_PAUSE],
+                hudAnimation["AnimationControl"]["Play"].DrawRect.Width, hudAnimation["AnimationControl"]["Play"].DrawRect.Height, Color.White,
+                Alignment.NONE, Alignment.NONE, true);
+            hudAnimation["AnimationControl"].CreateImageField("Stop", aryEffects[0], aryTextures[MENU_STOP],
+                hudAnimation["AnimationControl"]["Play"].DrawRect.Width, hudAnimation["AnimationControl"]["Play"].DrawRect.Height, Color.White,
+                Alignment.NONE, Alignment.NONE, true);
+
+            #endregion
+
+            #endregion
+
+            #region Selectors
+
+            #region Animation
+
+            // Title
+            hudAnimation.CreateWindow("AnimationSelect", hudAnimation.Rect.Width, (int)(0.125f * hudAnimation.Rect.Height), 
+                7, Alignment.NONE, Alignment.LEFT );
+
+            #region Background
+
+            hudAnimation["AnimationSelect"].WndRect.Y = hudAnimation["AnimationControl"].WndRect.Y +
+                hudAnimation["AnimationControl"].WndRect.Height;
+            hudAnimation["AnimationSelect"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+                hudAnimation["AnimationSelect"].WndRect.Width,
+                hudAnimation["AnimationSelect"].WndRect.Height, Color.White, Alignment.CENTER, Alignment.CENTER, false );
+
+            #endregion
+            #region Selector
+
+            hudAnimation["AnimationSelect"].EnableLineTrack = true;
+            hudAnimation["AnimationSelect"].LineBorder = 7;
+
+            #endregion
+
+            #endregion
+            #region Animation State
+            hudAnimation.CreateWindow("StateSelect", hudAnimation.Rect.Width, (int)(GRID_MAJOR * hudAnimation.Rect.Height), 
+                6, Alignment.NONE, Alignment.LEFT );
+
+            #region Background
+
+            hudAnimation["StateSelect"].WndRect.Y = hudAnimation["AnimationSelect"].WndRect.Y + hudAnimation["AnimationSelect"].WndRect.Height;
+            hudAnimation["StateSelect"].CreateImageField("Background", aryEffects[0], aryTextures[5], 
+                hudAnimation["StateSelect"].WndRect.Width, hudAnimation["StateSelect"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #endregion
+
+            #region Timestamp
+
+            // Title
+            hudAnimation.CreateWindow("FrameSelect", hudAnimation.Rect.Width, (int)(0.05f * hudAnimation.Rect.Height), 
+                6, Alignment.NONE, Alignment.LEFT );
+
+            #region Background
+
+            hudAnimation["FrameSelect"].WndRect.Y = hudAnimation["StateSelect"].WndRect.Y + hudAnimation["StateSelect"].WndRect.Height;
+            hudAnimation["FrameSelect"].CreateImageField("Background", aryEffects[0], aryTextures[5],
+                hudAnimation["FrameSelect"].WndRect.Width, hudAnimation["FrameSelect"].WndRect.Height, Color.White, Alignment.NONE, Alignment.NONE, false );
+            hudAnimation["FrameSelect"].CreateImageField("Ticker", aryEffects[0], aryTextures[4], (int)( .1f * microRectangle.Width ),
+                hudAnimation["FrameSelect"].WndRect.Height, Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #endregion
+
+            #region Time Control
+
+            // Time control
+            hudAnimation.CreateWindow("TimeControl", hudAnimation.Rect.Width, (int)(0.05f * hudAnimation.Rect.Height),
+                6, Alignment.NONE, Alignment.LEFT);
+
+            #region Background
+
+            hudAnimation["TimeControl"].WndRect.Y = hudAnimation["FrameSelect"].WndRect.Y + hudAnimation["FrameSelect"].WndRect.Height;
+            hudAnimation["TimeControl"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudAnimation["TimeControl"].WndRect.Width, hudAnimation["TimeControl"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false );
+            hudAnimation["TimeControl"].CreateImageField("LessenTime", aryEffects[0], aryTextures[MENU_MINUS],
+                (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height), Color.White, 
+                Alignment.LEFT, Alignment.RIGHT, true);
+            hudAnimation["TimeControl"].CreateTextField("Length", aryEffects[0], aryFonts[1], " ",
+                Color.White, Alignment.CENTER, Alignment.RIGHT, false);
+            hudAnimation["TimeControl"].CreateImageField("IncreaseTime", aryEffects[0], aryTextures[MENU_PLUS],
+                hudAnimation["TimeControl"]["LessenTime"].DrawRect.Width, hudAnimation["TimeControl"]["LessenTime"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+            hudAnimation["TimeControl"].Border = 0;
+
+            #endregion
+
+            #endregion
+
+            #endregion
+            #region Buttons
+
+            hudMapManager["System"].CreateImageField("ToggleAnimations", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+                microRectangle.Width, (int)(GRID_MAJOR * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
+            hudMapManager["System"].ModifyField("ToggleAnimations", new Vector2(hudAnimation.Rect.X, hudMapManager["System"]["ToggleAnimations"].DrawRect.Y));
+
+            #endregion
+
+            #endregion
+            #endregion
+            #region Transform HUD Windows
+
+            // Initialize HUD
+            hudTransform = new HUD(spriteBatch,
+                new Rectangle(safeArea.Width - (int)(safeArea.Width * 0.2f),
+                    safeArea.Height - (int)(safeArea.Height * 0.2f),
+                    (int)(safeArea.Width * 0.2f), (int)(safeArea.Height * 0.2f)), 0);
+
+            // Main window
+            hudTransform.CreateWindow("Main", hudTransform.Rect.Width, hudTransform.Rect.Height,
+                MENU_PALETTE_1, Alignment.CENTER, Alignment.CENTER);
+            // Background image
+            hudTransform["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudTransform.Rect.Width, hudTransform.Rect.Height, Color.White,
+                Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudTransform["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Transformations",
+                Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
+            // Navigation arrows
+            hudTransform["Main"].CreateImageField("IncreaseHeight", aryEffects[0], aryTextures[MENU_ARROW_UP],
+                microRectangle.Width, (int)(.8f * microRectangle.Height), Color.White,
+                Alignment.CENTER, Alignment.LEFT, true);
+            hudTransform["Main"].CreateImageField("DecreaseHeight", aryEffects[0], aryTextures[MENU_ARROW_DOWN],
+                hudTransform["Main"]["IncreaseHeight"].DrawRect.Width, hudTransform["Main"]["IncreaseHeight"].DrawRect.Height,
+                Color.White, Alignment.CENTER, Alignment.RIGHT, true);
+            hudTransform["Main"].CreateImageField("DecreaseWidth", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+                (int)(.8f * microRectangle.Width), microRectangle.Height,
+                Color.White, Alignment.LEFT, Alignment.CENTER, true);
+            hudTransform["Main"].CreateImageField("IncreaseWidth", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+                hudTransform["Main"]["DecreaseWidth"].DrawRect.Width, hudTransform["Main"]["DecreaseWidth"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.CENTER, true);
+            // Window toggles
+            hudTransform.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
+                2, Alignment.RIGHT, Alignment.RIGHT);
+            hudTransform["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_SCALE],
+                hudTransform["System"].WndRect.Width, hudTransform["System"].WndRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+
+            #endregion
+            #region Create Structure HUD Windows
+
+            // Initialize HUD.
+            hudCreateStructure = new HUD(spriteBatch,
+                new Rectangle(hudView.Rect.X + hudView.Rect.Width,
+                    hudView.Rect.Y,
+                    (int)(0.75f * (safeArea.Width - hudConstruction.Rect.Width)),
+                    (int)(0.75f * (safeArea.Height - hudMapManager.Rect.Height))),
+                MENU_BAKE_LIGHT);
+
+            #region Background Window
+
+            hudCreateStructure.CreateWindow("Preview", hudCreateStructure.Rect.Width,
+                hudCreateStructure.Rect.Height, 0, Alignment.CENTER, Alignment.CENTER);
+            hudCreateStructure["Preview"].CreateImageField("Background", aryEffects[0], aryRenderTargets[1],
+                hudCreateStructure["Preview"].WndRect.Width, hudCreateStructure["Preview"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+
+            #endregion
+
+            #region Selector Windows
+
+            #region BaseType
+
+            hudCreateStructure.CreateWindow("BaseType", (int)(.35f * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.15f),
+                MENU_BAKE_LIGHT, Alignment.LEFT, Alignment.LEFT);
+            // Background
+            hudCreateStructure["BaseType"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudCreateStructure["BaseType"].WndRect.Width, hudCreateStructure["BaseType"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudCreateStructure["BaseType"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Select Base",
+                Color.White, Alignment.CENTER, Alignment.LEFT, false);
+            // Select box.
+            hudCreateStructure["BaseType"].EnableLineTrack = true;
+            hudCreateStructure["BaseType"].LineBorder = MENU_BAKE_LIGHT;
+            hudCreateStructure["BaseType"].NewLine( hudCreateStructure["BaseType"]["Title"].DrawRect.Height );
+            // Plane
+            hudCreateStructure["BaseType"].CreateImageField("Plane", aryEffects[0], aryTextures[MENU_BASE_WALL],
+                (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            // Wall
+            hudCreateStructure["BaseType"].CreateImageField("Wall", aryEffects[0], aryTextures[MENU_BASE_WALL],
+                (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
+                Color.White, Alignment.NONE, Alignment.NONE, true);
+            // Cylinder
+            hudCreateStructure["BaseType"].CreateImageField("Cylinder", aryEffects[0], aryTextures[MENU_BASE_CYLINDER],
+                hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            // Cube
+            hudCreateStructure["BaseType"].CreateImageField("Cube", aryEffects[0], aryTextures[MENU_BASE_BOX],
+                hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            // Sphere
+            hudCreateStructure["BaseType"].CreateImageField("Sphere", aryEffects[0], aryTextures[MENU_BASE_SPHERE],
+                hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            // Cone
+            hudCreateStructure["BaseType"].CreateImageField("Cone", aryEffects[0], aryTextures[MENU_BASE_CONE],
+                hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
+                Color.Gray, Alignment.NONE, Alignment.NONE, true);
+            
+            #endregion
+
+            #region Axis
+
+            hudCreateStructure.CreateWindow("Axis", (int)(GRID_MAJOR * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.1f), 5, 
+                Alignment.RIGHT, Alignment.LEFT );
+            // Background
+            hudCreateStructure["Axis"].CreateImageField("Axis", aryEffects[0], aryTextures[1],
+                hudCreateStructure["Axis"].WndRect.Width, hudCreateStructure["Axis"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudCreateStructure["Axis"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Select Affected Axis",
+                Color.White, Alignment.CENTER, Alignment.LEFT, false);
+            // X Select
+            hudCreateStructure["Axis"].CreateCustomField("X", aryEffects[0], aryTextures[2],
+                Color.White, 2, aryFonts[1], " X ", Color.Black, Alignment.BEFORE_CENTER, Alignment.BEFORE_RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            // Y Select
+            hudCreateStructure["Axis"].CreateCustomField("Y", aryEffects[0], aryTextures[2],
+                Color.White, 2, aryFonts[1], " Y ", Color.Black, Alignment.CENTER, Alignment.BEFORE_RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            // Z Select
+            hudCreateStructure["Axis"].CreateCustomField("Z", aryEffects[0], aryTextures[2],
+                Color.White, 2, aryFonts[1], " Z ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.BEFORE_RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+
+            #endregion
+
+            #region Protrusion
+
+            hudCreateStructure.CreateWindow("Protrusion", hudCreateStructure["Axis"].WndRect.Width, (int)(hudCreateStructure.Rect.Height * 0.1f), 5, 
+                Alignment.RIGHT, Alignment.NONE );
+            hudCreateStructure["Protrusion"].WndRect.Y = hudCreateStructure["Axis"].WndRect.Y + hudCreateStructure["Axis"].WndRect.Height;
+            // Background
+            hudCreateStructure["Protrusion"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudCreateStructure["Protrusion"].WndRect.Width, hudCreateStructure["Protrusion"].WndRect.Height,
+                Color.White, Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudCreateStructure["Protrusion"].CreateTextField("ConcaveTitle", aryEffects[0], aryFonts[1], "Concave",
+                Color.White, Alignment.LEFT, Alignment.LEFT, false);
+            // Concave
+            hudCreateStructure["Protrusion"].CreateImageField("Concave", aryEffects[0], aryTextures[MENU_MINUS],
+                (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height),
+                Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+            // Protrusion
+            hudCreateStructure["Protrusion"].CreateTextField("Amount", aryEffects[0], aryFonts[1], structProtrusion.ToString(),
+                Color.Wheat, Alignment.CENTER, Alignment.LEFT, false);
+            // Convex title
+            hudCreateStructure["Protrusion"].CreateTextField("ConvexTitle", aryEffects[0], aryFonts[1], "Convex",
+                Color.White, Alignment.RIGHT, Alignment.LEFT, false);
+            // Convex
+            hudCreateStructure["Protrusion"].CreateImageField("Convex", aryEffects[0], aryTextures[MENU_PLUS],
+                hudCreateStructure["Protrusion"]["Concave"].DrawRect.Width, hudCreateStructure["Protrusion"]["Concave"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+            // Line
+            hudCreateStructure["Protrusion"].CreateImageField("Line", aryEffects[0], aryTextures[2],
+                hudCreateStructure["Protrusion"].WndRect.Width - 
+                2 * (hudCreateStructure["Protrusion"]["Convex"].DrawRect.Width + hudCreateStructure["Protrusion"].Border),
+                3, Color.White, Alignment.CENTER, Alignment.BEFORE_RIGHT, false);
+            // Ticker
+            hudCreateStructure["Protrusion"].CreateImageField("Ticker", aryEffects[0], aryTextures[4],
+                (int)(.2f * microRectangle.Height), (int)(.4f * microRectangle.Height),
+                Color.White, Alignment.CENTER, Alignment.RIGHT, false);
+
+            #endregion
+
+            #region Roughness
+
+            hudCreateStructure.CreateWindow("Roughness", hudCreateStructure["Protrusion"].WndRect.Width, 
+                (int)(hudCreateStructure.Rect.Height * 0.1f), 5, Alignment.RIGHT, Alignment.NONE );
+            hudCreateStructure["Roughness"].WndRect.Y = hudCreateStructure["Protrusion"].WndRect.Y + hudCreateStructure["Protrusion"].WndRect.Height;
+            // Background
+            hudCreateStructure["Roughness"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+                hudCreateStructure["Roughness"].WndRect.Width, hudCreateStructure["Roughness"].WndRect.Height, Color.White,
+                Alignment.CENTER, Alignment.CENTER, false);
+            // Title
+            hudCreateStructure["Roughness"].CreateTextField("SmoothTitle", aryEffects[0], aryFonts[1], "Smooth",
+                Color.White, Alignment.LEFT, Alignment.LEFT, false);
+            // Smooth
+            hudCreateStructure["Roughness"].CreateImageField("Smooth", aryEffects[0], aryTextures[MENU_MINUS],
+                (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height),
+                Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+            // Roughness
+            hudCreateStructure["Roughness"].CreateTextField("Amount", aryEffects[0], aryFonts[1], structProtrusion.ToString(),
+                Color.Wheat, Alignment.CENTER, Alignment.LEFT, false);
+            // Rough title
+            hudCreateStructure["Roughness"].CreateTextField("RoughTitle", aryEffects[0], aryFonts[1], "Rough",
+                Color.White, Alignment.RIGHT, Alignment.LEFT, false);
+            // Rough
+            hudCreateStructure["Roughness"].CreateImageField("Rough", aryEffects[0], aryTextures[MENU_PLUS],
+                hudCreateStructure["Roughness"]["Smooth"].DrawRect.Width, hudCreateStructure["Roughness"]["Smooth"].DrawRect.Height,
+                Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
+            // Line
+            hudCreateStructure["Roughness"].CreateImageField("Line", aryEffects[0], aryTextures[2],
+                hudCreateStructure["Roughness"].WndRect.Width - 
+                2 * (hudCreateStructure["Roughness"]["Smooth"].DrawRect.Width + hudCreateStructure["Roughness"].Border),
+                3, Color.White, Alignment.CENTER, Alignment.BEFORE_RIGHT, false);
+            // Ticker
+            hudCreateStructure["Roughness"].CreateImageField("Ticker", aryEffects[0], aryTextures[4],
+                (int)(.2f * microRectangle.Height), (int)(.4f * microRectangle.Height),
+                Color.White, Alignment.CENTER, Alignment.RIGHT, false);
+
+            #endregion
+
+            #endregion
+            #region Confirmation
+
+            hudCreateStructure.CreateWindow("Confirmation", (int)(0.4f * hudCreateStructure.Rect.Width), (int)( hudCreateStructure.Rect.Height * 0.2f ),
+                MENU_BAKE_LIGHT, Alignment.RIGHT, Alignment.RIGHT );
+            hudCreateStructure["Confirmation"].CreateCustomField("Ok", aryEffects[0], aryTextures[1], Color.White, 4, 
+                aryFonts[3], "   Ok   ", Color.White, Alignment.LEFT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            hudCreateStructure["Confirmation"].CreateCustomField("Cancel", aryEffects[0], aryTextures[1], Color.White, 4, 
+                aryFonts[3], " Cancel ", Color.White, Alignment.RIGHT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+
+            #endregion
+            #endregion
+            #region Trigger HUD Windows
+
+            #region Initialize
+
+            hudTrigger = new HUD(spriteBatch, new Rectangle(hudView.Rect.X + hudView.Rect.Width, hudView.Rect.Y, 
+                (int)(0.4f * safeArea.Width), (int)(0.4f * safeArea.Height)), 0);
+            hudTrigger.IsVisible = false;
+
+            #endregion
+            #region Buttons
+
+            hudMapManager["System"].CreateImageField("ToggleTrigger", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+                microRectangle.Width, (int)(GRID_MAJOR * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
+            hudMapManager["System"].ModifyField("ToggleTrigger", new Vector2(hudTrigger.Rect.X, hudMapManager["System"]["ToggleTrigger"].DrawRect.Y));
+
+            #endregion
+            #region Trigger Selector
+
+            hudTrigger.CreateWindow("TriggerSelect", hudTrigger.Rect.Width, (int)(0.75f * hudTrigger.Rect.Height),
+                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.LEFT );
+
+            #region Background
+
+            hudTrigger["TriggerSelect"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+                hudTrigger["TriggerSelect"].WndRect.Width, hudTrigger["TriggerSelect"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+
+            #region Selector
+
+            hudTrigger["TriggerSelect"].LineBorder = MENU_BAKE_LIGHT;
+
+            #endregion
+
+            #endregion
+            #region Trigger Controller
+
+            hudTrigger.CreateWindow("Main", hudTrigger.Rect.Width, (int)(GRID_MAJOR * hudTrigger.Rect.Height),
+                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.RIGHT );
+
+            #region Background
+
+            hudTrigger["Main"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+                hudTrigger["Main"].WndRect.Width, hudTrigger["Main"].WndRect.Height,
+                Color.White, Alignment.NONE, Alignment.NONE, false );
+
+            #endregion
+            #region Selectors
+
+            // Trigger
+            hudTrigger["Main"].CreateCustomField("NewTrigger", aryEffects[0], aryTextures[1],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[1],
+                "New Trigger", Color.White, Alignment.LEFT, Alignment.RIGHT,
+                Alignment.CENTER, Alignment.CENTER, true);
+            hudTrigger["Main"].CreateImageField("DeleteTrigger", aryEffects[0], aryTextures[MENU_DELETE],
+                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White,
+                Alignment.RIGHT, Alignment.RIGHT, true);
+
+            #endregion
+
+            #endregion
+            #region Trigger Creation
+
+            hudTrigger.CreateWindow("CreateTrigger", hudTrigger.Rect.Width, hudTrigger.Rect.Height,
+                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.LEFT);
+            hudTrigger["CreateTrigger"].IsVisible = false;
+
+            #region Background
+
+            hudTrigger["CreateTrigger"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+                hudTrigger["CreateTrigger"].WndRect.Width, hudTrigger["CreateTrigger"].WndRect.Height, Color.White,
+                Alignment.NONE, Alignment.NONE, false);
+
+            #endregion
+
+            #region Selectors
+
+            // Create title
+            hudTrigger["CreateTrigger"].CreateTextField("Title", aryEffects[0], aryFonts[1],
+                "Create Trigger", Color.WhiteSmoke, Alignment.CENTER, Alignment.LEFT, false);
+            // Type trigger title
+            hudTrigger["CreateTrigger"].CreateTextField("TypeTitle", aryEffects[0], aryFonts[1], "Trigger Type",
+                Color.WhiteSmoke, Alignment.CENTER, Alignment.BEFORE_CENTER, false);
+            // Command trigger
+            hudTrigger["CreateTrigger"].CreateImageField("Command", aryEffects[0], aryTextures[MENU_COMMAND], microRectangle.Width, microRectangle.Height,
+                Color.White, Alignment.BEFORE_CENTER, Alignment.CENTER, true);
+            // Proximity trigger
+            hudTrigger["CreateTrigger"].CreateImageField("Proximity", aryEffects[0], aryTextures[MENU_PROXIMITY], microRectangle.Width, microRectangle.Height,
+                Color.Gray, Alignment.CENTER, Alignment.CENTER, true);
+            // Timed trigger
+            hudTrigger["CreateTrigger"].CreateImageField("Timed", aryEffects[0], aryTextures[MENU_CONTINUOUS], microRectangle.Width, microRectangle.Height,
+                Color.Gray, Alignment.BEFORE_RIGHT, Alignment.CENTER, true);
+            // Execute
+            hudTrigger["CreateTrigger"].CreateCustomField("Ok", aryEffects[0], aryTextures[1], miniRectangle.Width, miniRectangle.Height,
+                Color.White, aryFonts[1], "Ok",
+                Color.White, Alignment.BEFORE_CENTER, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
+            hudTrigger["CreateTrigger"].CreateCustomField("Cancel", aryEffects[0], aryTextures[1], miniRectangle.Width, miniRectangle.Height,
+                Color.White, aryFonts[1],
+                "Cancel", Color.White, Alignment.BEFORE_RIGHT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
+
+            #endregion
+
+            #endregion
+            #endregion
+        }
+    }
+}
