@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
 
 using GameComponents;
-using GameComponents.BufferManager;
 using Natur.MapManager;
 
 using System.Xml;
@@ -267,7 +266,7 @@ namespace Natur
             // EVERYTHING
             ProcessInput( (int)fElapsed );
             for ( int s = 0; s < mainMap.SectorCount; s++ )
-                mainMap.Update( fElapsed );
+                mainMap[s].Update( fElapsed );
             camera.Update( fElapsed );
 
             // TYPE SPECIFICS

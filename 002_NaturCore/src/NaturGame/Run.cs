@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 
 using Natur.MapManager;
-using Natur.Renderer.RenderGroups;
 
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
@@ -265,7 +264,7 @@ namespace Natur
                                             switch (currentButtonName)
                                             {
                                                 case "NewSector":
-                                                    currentSector = mainMap.AddSector(0, aryEffects[(int)SectorMaterial.Sector].Clone());
+                                                    currentSector = mainMap.AddSector(0, aryEffects[EFFECT_SECTOR_BASIC].Clone());
                                                     hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());
                                                     break;
                                                 case "IsVisible":
@@ -648,7 +647,7 @@ namespace Natur
                                                 if (structPalette > 0)
                                                 {
                                                     structPalette--;
-                                                    aryEffects[(int)SectorMaterial.Sector].Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
+                                                    aryEffects[EFFECT_SECTOR_BASIC].Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                     mainMap.GetSectorEffect(currentSector).Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                 }
                                                 break;
@@ -656,7 +655,7 @@ namespace Natur
                                                 if (structPalette < 1)
                                                 {
                                                     structPalette++;
-                                                    aryEffects[(int)SectorMaterial.Sector].Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
+                                                    aryEffects[EFFECT_SECTOR_BASIC].Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                     mainMap.GetSectorEffect(currentSector).Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                 }
                                                 break;
@@ -1279,7 +1278,7 @@ namespace Natur
             // Play sound
             if (currentButtonName != null)
             {
-                arySounds[(int)Sound.Click].Play();
+                arySounds[SND_CLICK].Play();
                 currentButtonName = null;
             }
 

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using System.Windows.Forms;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Natur.MapManager
 {
@@ -311,7 +312,7 @@ namespace Natur.MapManager
                 }
 
                 Structures.RemoveAt(removeIndex);
-                Vertices = copyVert;
+                Vertices.Clear(); Vertices.AddRange(copyVert);
                 Indices = copyInd;
             }
 
@@ -1485,7 +1486,7 @@ namespace Natur.MapManager
                                 break;
                             case ObjectType.Trigger:
                                 Trigger tempTrigger = fromSelected[i] as Trigger;
-                                ResetObject(tempTrigger.TargetObject);
+                                if (tempTrigger.TargetObject != null) ResetObject(tempTrigger.TargetObject);
                                 break;
                         }
                     }
@@ -2247,7 +2248,7 @@ namespace Natur.MapManager
                 FlagList<CustomVD> listVertices = new FlagList<CustomVD>(newData.arySectorData[i].Vertices);
                 List<short> listIndices = new List<short>(newData.arySectorData[i].Indices);
 
-                newSector.Vertices = listVertices;
+                newSector.Vertices.Clear(); newSector.Vertices.AddRange(listVertices);
                 newSector.Indices = listIndices;
 
                 lstSectors.Add(newSector);

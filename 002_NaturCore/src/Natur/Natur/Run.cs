@@ -5,19 +5,12 @@ using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
 using Microsoft.Xna.Framework.Content.Pipeline;
-using Natur.RpgTools;
 using Natur.MapManager;
-using Natur.MenuManager;
-using Natur.BaseClasses;
-using Natur.Encounters;
-using Natur.Screen;
-using Natur.Utilities;
 
 
 namespace Natur

@@ -12,11 +12,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
 using GameComponents;
-using FontExtension;
-using NaturalNetworking.Backend;
 using System.Xml.Linq;
 
-using Ini;
 #endregion
 
 namespace Natur

@@ -1,0 +1,11 @@
+// Stand-in for WinForms' MessageBox, which does not run with MonoGame on these machines: it writes the text to standard error.
+namespace System.Windows.Forms
+{
+    public static class MessageBox
+    {
+        public static void Show( string text )
+        {
+            Console.Error.WriteLine( text );
+        }
+    }
+}
