@@ -43,6 +43,16 @@ namespace Natur.MapManager
     }
 
     /// <summary>
+    /// How a FlagList has changed.
+    /// </summary>
+    public enum FlagArg
+    {
+        Add,
+        Clear,
+        Remove
+    }
+
+    /// <summary>
     /// The type of map item.
     /// </summary>
     public enum ObjectType
