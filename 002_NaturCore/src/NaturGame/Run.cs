@@ -265,6 +265,7 @@ namespace Natur
                                             {
                                                 case "NewSector":
                                                     currentSector = mainMap.AddSector(0, aryEffects[EFFECT_SECTOR_BASIC].Clone());
+                                                    mainMap.GetSectorEffect(currentSector).Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                     hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());
                                                     break;
                                                 case "IsVisible":

@@ -587,6 +587,7 @@ namespace Natur
 
             mainMap = new MapManager.Map(graphicsManager.GraphicsDevice, Content.ServiceProvider, GRID_MAJOR);
             currentSector = mainMap.AddSector(0, aryEffects[EFFECT_SECTOR_BASIC].Clone());
+            mainMap.GetSectorEffect(currentSector).Parameters["baseTexture"].SetValue(aryTextures[MENU_PALETTE_1]);
 
             baseKey = Keyboard.GetState();
             baseMouse = Mouse.GetState();
