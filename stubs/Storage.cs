@@ -1,5 +1,5 @@
 // Stand-in for XNA's Microsoft.Xna.Framework.Storage, which MonoGame lacks: the members that Natur calls, doing real
-// file work with one folder per container under SavedGames/Natur/ in the user's documents folder (the home folder on Linux).
+// file work with one folder per container under SavedGames/Natur/ in the user's documents folder (~/Documents on Linux).
 // The selector and the open calls complete at once.
 using System;
 using System.IO;
@@ -51,7 +51,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public StorageContainer( string displayName )
         {
-            folder = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.MyDocuments ), "SavedGames", "Natur", displayName );
+            folder = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create ), "SavedGames", "Natur", displayName );
             Directory.CreateDirectory( folder );
         }
 
