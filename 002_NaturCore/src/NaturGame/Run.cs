@@ -333,12 +333,12 @@ namespace Natur
                                                 ((Bound)selEnt).Elasticity += 0.05f;
                                                 break;
                                             case "LessenF":
-                                                ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)lstSelected[0]).Friction/2*1000)/1000;
+                                                ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)selEnt).Friction/2*1000)/1000;
                                                 if (((Bound)selEnt).Friction < GRID_MINOR)
                                                     ((Bound)selEnt).Friction = GRID_MINOR;
                                                 break;
                                             case "IncreaseF":
-                                                ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)lstSelected[0]).Friction * 2 * 1000) / 1000;
+                                                ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)selEnt).Friction * 2 * 1000) / 1000;
                                                 break;
                                             case "IsLadder":
                                                 ((Bound)selEnt).IsLadder = !((Bound)selEnt).IsLadder;

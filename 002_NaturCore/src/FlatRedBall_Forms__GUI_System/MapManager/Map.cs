@@ -247,17 +247,18 @@ namespace Natur.MapManager
 
                     if (fromSelectable is IObject)
                     {
-                        posSum = ((IObject)fromSelectable).Position;
+                        posSum = relMat.Translation;
                     }
 
                     for (int i = 0; i < aryPinned.Length; i++)
                     {
+                        ObjectState pinnedState = newState;
                         if (aryPinned[i] is IObject)
                         {
-                            newState.Position = newState.Position + (((IObject)aryPinned[i]).Position - posSum);
+                            pinnedState.Position = newState.Position + (((IObject)aryPinned[i]).Position - posSum);
                         }
 
-                        ApplyState(aryPinned[i], newState);
+                        ApplyState(aryPinned[i], pinnedState);
 
                     }
                 }
