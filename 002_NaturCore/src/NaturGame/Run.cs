@@ -267,6 +267,7 @@ namespace Natur
                                                     currentSector = mainMap.AddSector(0, aryEffects[EFFECT_SECTOR_BASIC].Clone());
                                                     mainMap.GetSectorEffect(currentSector).Parameters["baseTexture"].SetValue(aryTextures[GetPaletteIndex(structPalette)]);
                                                     hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());
+                                                    UpdateAnimationView(); UpdateTriggerView();
                                                     break;
                                                 case "IsVisible":
                                                     mainMap[currentSector].IsVisible = !mainMap[currentSector].IsVisible;
@@ -441,7 +442,7 @@ namespace Natur
                                     {
                                         // Reposition windows                        
                                         hudView["Main"].IsVisible = !hudView["Main"].IsVisible;
-                                        SnapHuds(hudMapManager, "Main", hudView, "Main", SnapSide.Bottom);
+                                        SnapHuds(hudMapManager, "System", hudView, "Main", SnapSide.Bottom);
                                         SnapHuds(hudView, "Main", hudConstruction, "Main", SnapSide.Bottom);
                                         SnapHuds(hudConstruction, "Main", hudTexture, "Main", SnapSide.Bottom);
                                     }

@@ -37,6 +37,7 @@ namespace Natur
                     MapData data = IntermediateSerializer.Deserialize<MapData>(XmlReader.Create(stream), fileName);
 
                     mainMap.LoadMap(data, aryEffects[2]);
+                    currentSector = 0; ClearSelected(); hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());
 
                     stream.Close();
                     container.Dispose();
