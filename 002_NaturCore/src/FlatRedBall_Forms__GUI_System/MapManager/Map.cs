@@ -2325,6 +2325,7 @@ namespace Natur.MapManager
                             newBound.aryDimensions[1],
                             newBound.aryDimensions[2]).OverrideID(newBound.ID);
                     }
+                    lstSectors[i].Bounds[lstSectors[i].Bounds.Count - 1].IsLadder = newBound.IsLadder;
                 }
 
                 // Insert Structures
@@ -2550,7 +2551,7 @@ namespace Natur.MapManager
                     }
                     else if (tempTrigger is ProximityTrigger)
                     {
-                        tempLoc = (tempTrigger as ProximityTrigger).Location.ID;
+                        if ((tempTrigger as ProximityTrigger).Location != null) tempLoc = (tempTrigger as ProximityTrigger).Location.ID;
                     }
                     else if (tempTrigger is TimedTrigger)
                     {
@@ -2724,7 +2725,7 @@ namespace Natur.MapManager
                     }
                     else if (tempTrigger is ProximityTrigger)
                     {
-                        tempLoc = (tempTrigger as ProximityTrigger).Location.ID;
+                        if ((tempTrigger as ProximityTrigger).Location != null) tempLoc = (tempTrigger as ProximityTrigger).Location.ID;
                     }
                     else if (tempTrigger is TimedTrigger)
                     {
