@@ -71,6 +71,7 @@ namespace Natur
                 UpdateAnimationView();
             if ( assistTrigger )
                 UpdateTriggerView();
+            UpdateObjectProperties();
         }
         private void RemoveSelected( params ObjectType[] aryRemoveTypes )
         {
@@ -112,6 +113,7 @@ namespace Natur
                 UpdateAnimationView();
             if ( assistTrigger )
                 UpdateTriggerView();
+            UpdateObjectProperties();
         }
         private void SaveMap()
         {
