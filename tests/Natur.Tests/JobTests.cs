@@ -431,6 +431,7 @@ namespace Natur.Tests
                 Assert.Single( animation.Frames );
                 editor.Click( "hudAnimation", "AnimationControl", "DeleteAnimation" );
                 Assert.Empty( editor.Sector.Animations );
+                Assert.DoesNotContain( "Forward", editor.Hud( "hudMapManager" )["ObjectInfo"].FieldNames );
             } );
         }
 

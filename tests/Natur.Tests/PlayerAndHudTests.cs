@@ -33,57 +33,63 @@ namespace Natur.Tests
         [Fact]
         public void ABodyStandsOnAFloorBoundsOffItAndJumpsOnlyFromTheGround()
         {
-            Map.Sector sector = new Map.Sector( null, 0 );
-            Bound floor = (Bound)sector.AddBound( new Vector3( 0, -1, 0 ), Vector3.Forward, Vector3.Up, 10, 0.5f, 10 );
-            floor.Elasticity = 0.8f;
-            Player player = Body( new Vector3( 0, 3, 0 ) );
-            float highest = 0, lowest = 3;
-            for( int i = 0; i < 120; i++ )
+            Editor.Run( editor =>
             {
-                Step( player, sector );
-                lowest = System.Math.Min( lowest, player.Position.Y );
-                highest = lowest < 0.1f ? System.Math.Max( highest, player.Position.Y ) : 0;
-            }
-            Assert.InRange( lowest, -0.05f, 0.05f );
-            Assert.InRange( highest, 1f, 3f );
+                Map.Sector sector = editor.Sector;
+                Bound floor = (Bound)sector.AddBound( new Vector3( 0, -1, 0 ), Vector3.Forward, Vector3.Up, 10, 0.5f, 10 );
+                floor.Elasticity = 0.8f;
+                Player player = Body( new Vector3( 0, 3, 0 ) );
+                float highest = 0, lowest = 3;
+                for( int i = 0; i < 120; i++ )
+                {
+                    Step( player, sector );
+                    lowest = System.Math.Min( lowest, player.Position.Y );
+                    highest = lowest < 0.1f ? System.Math.Max( highest, player.Position.Y ) : 0;
+                }
+                Assert.InRange( lowest, -0.05f, 0.05f );
+                Assert.InRange( highest, 1f, 3f );
 
-            floor.Elasticity = 0.05f;
-            for( int i = 0; i < 300; i++ )
-            {
+                floor.Elasticity = 0.05f;
+                for( int i = 0; i < 300; i++ )
+                {
+                    Step( player, sector );
+                }
+                Assert.Equal( 0, player.Position.Y, 1 );
+                player.Jump();
                 Step( player, sector );
-            }
-            Assert.Equal( 0, player.Position.Y, 1 );
-            player.Jump();
-            Step( player, sector );
-            Step( player, sector );
-            float rising = player.Position.Y;
-            player.Jump();
-            Step( player, sector );
-            Assert.True( rising > 0.1f );
-            Assert.True( player.Velocity.Y < 4.7f );
+                Step( player, sector );
+                float rising = player.Position.Y;
+                player.Jump();
+                Step( player, sector );
+                Assert.True( rising > 0.1f );
+                Assert.True( player.Velocity.Y < 4.7f );
+            } );
         }
 
         [Fact]
         public void AWallStopsTheBodyAndItSlidesAlongIt()
         {
-            Map.Sector sector = new Map.Sector( null, 0 );
-            sector.AddBound( new Vector3( 0, -1, 0 ), Vector3.Forward, Vector3.Up, 10, 0.5f, 10 );
-            sector.AddBound( new Vector3( 0, 0, -3 ), Vector3.Forward, Vector3.Up, 10, 3, 0.5f );
-            Player player = Body( Vector3.Zero );
-            player.Forward = new Vector3( 1, 0, -1 );
-            for( int i = 0; i < 120; i++ )
+            Editor.Run( editor =>
             {
-                player.Stride( 1f );
-                Step( player, sector );
-            }
-            Assert.InRange( player.Position.Z, -2.05f, -1.95f );
-            Assert.True( player.Position.X > 3f );
+                Map.Sector sector = editor.Sector;
+                sector.AddBound( new Vector3( 0, -1, 0 ), Vector3.Forward, Vector3.Up, 10, 0.5f, 10 );
+                sector.AddBound( new Vector3( 0, 0, -3 ), Vector3.Forward, Vector3.Up, 10, 3, 0.5f );
+                Player player = Body( Vector3.Zero );
+                player.Forward = new Vector3( 1, 0, -1 );
+                for( int i = 0; i < 120; i++ )
+                {
+                    player.Stride( 1f );
+                    Step( player, sector );
+                }
+                Assert.InRange( player.Position.Z, -2.05f, -1.95f );
+                Assert.True( player.Position.X > 3f );
 
-            player.MovementType = MoveType.Slide;
-            player.MovementType = MoveType.Run;
-            player.MovementType = MoveType.Slide;
-            player.RestoreMovementType();
-            Assert.Equal( MoveType.Run, player.MovementType );
+                player.MovementType = MoveType.Slide;
+                player.MovementType = MoveType.Run;
+                player.MovementType = MoveType.Slide;
+                player.RestoreMovementType();
+                Assert.Equal( MoveType.Run, player.MovementType );
+            } );
         }
 
         [Fact]
