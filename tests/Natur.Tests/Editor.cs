@@ -27,6 +27,7 @@ namespace Natur.Tests
             Environment.SetEnvironmentVariable( "HOME", Home );
             Game = new Run();
             Game.RunOneFrame();
+            games.Add( Game );
         }
 
         #endregion Constructors
@@ -156,6 +157,9 @@ namespace Natur.Tests
 
         private const BindingFlags FLAGS = BindingFlags.NonPublic | BindingFlags.Instance;
         private static readonly BlockingCollection<Action> work = StartThread();
+
+        // Every editor stays referenced: a Game finalized off the game thread would free its window and device there.
+        private static readonly System.Collections.Generic.List<Run> games = new System.Collections.Generic.List<Run>();
 
         private static BlockingCollection<Action> StartThread()
         {
