@@ -83,6 +83,12 @@ namespace Natur.Tests
                 editor.Map.SaveMap();
                 int newest = loaded.Entities.Concat( loaded.Animations[0].Frames ).Max( entity => entity.ID );
                 Assert.True( loaded.AddRelay( Vector3.Zero ).ID > newest );
+
+                Relay gone = (Relay)loaded.AddRelay( Vector3.One );
+                loaded.LinkObjects( gone, loaded.Relays[0] );
+                loaded.DeleteObject( gone );
+                editor.Map.LoadMap( editor.Map.SaveMap(), sector.SectorEffect );
+                Assert.Single( editor.Map[0].Relays[0].Relays );
             } );
         }
 

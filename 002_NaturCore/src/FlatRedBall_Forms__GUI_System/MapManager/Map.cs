@@ -2476,7 +2476,7 @@ namespace Natur.MapManager
                         RelayData relayData = newData.arySectorData[i].Relays[j];
                         for (int k = 0; k < relayData.aryLinked.Length; k++)
                         {
-                            lstSectors[i].LinkObjects(refRelay, lstSectors[i].IdentifyEntity(relayData.aryLinked[k]));
+                            lstSectors[i].LinkObjects(refRelay, lstSectors[i].IdentifyEntity(relayData.aryLinked[k]) ?? refRelay);
                         }
                     }
                 }
