@@ -57,7 +57,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public bool FileExists( string file )
         {
-            return File.Exists( Path.Combine( folder, file ) );
+            return file != null && File.Exists( Path.Combine( folder, file ) );
         }
 
         public Stream CreateFile( string file )

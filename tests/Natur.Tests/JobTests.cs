@@ -81,12 +81,15 @@ namespace Natur.Tests
         {
             Editor.Run( editor =>
             {
+                HUD.Window file = editor.Hud( "hudMapManager" )["File"];
+                editor.Release( Keys.F5 );
+                editor.Click( "hudMapManager", "File", "Ok" );
+                Assert.False( file.IsVisible );
                 editor.Click( "hudConstruction", "Main", "AddLight" );
                 editor.Click( "hudConstruction", "Main", "AddSpawn" );
                 editor.Release( Keys.F8 );
                 editor.Sector.DeleteObject( editor.Sector.Entities.ToArray() );
                 editor.Release( Keys.F5 );
-                HUD.Window file = editor.Hud( "hudMapManager" )["File"];
                 Assert.True( file.IsVisible );
                 editor.Click( "hudMapManager", "File", "Map_0.xml" );
                 Assert.Equal( "Map_0.xml", editor.Get<string>( "currentFile" ) );
