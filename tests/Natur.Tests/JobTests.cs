@@ -476,14 +476,15 @@ namespace Natur.Tests
                 editor.Sector.AddBound( Vector3.Zero, Vector3.Forward, Vector3.Up, 5, 5, 0.5f );
                 Animation animation = (Animation)editor.Sector.AddAnimation();
                 editor.Sector.AddTimedTrigger( animation, 0.5f, 1 );
-                Mouse.SetPosition( 640, 360 );
-                editor.Release( Keys.F1 );
+                Vector3 forward = camera.Forward;
+                editor.Click( "hudMapManager", "Simulation", "Start" );
                 Assert.Equal( MoveType.Walk, camera.MovementType );
                 for( int i = 0; i < 120; i++ )
                 {
                     camera.Stride( 1f );
                     editor.Frame();
                 }
+                Assert.Equal( forward, camera.Forward );
                 Assert.Equal( -1f, camera.Position.Y, 1 );
                 Assert.InRange( camera.Position.Z, 0.9f, 1.1f );
                 Assert.True( animation.IsActive );
@@ -494,6 +495,11 @@ namespace Natur.Tests
                 Assert.Equal( start, camera.Position );
                 Assert.Equal( 0f, animation.PlayPosition );
                 Assert.False( animation.IsActive );
+                forward = camera.Forward;
+                Mouse.SetPosition( 100, 100 );
+                editor.Release( Keys.F1 );
+                editor.Frame();
+                Assert.Equal( forward, camera.Forward );
             } );
         }
 

@@ -42,7 +42,10 @@ namespace Natur
 
                     #region Keyboard
                     if (baseKey.IsKeyDown(Keys.F1) && keys.IsKeyUp(Keys.F1))
+                    {
                         StartSimulation();
+                        mouse = Mouse.GetState();
+                    }
                     if (baseKey.IsKeyDown(Keys.F5) && keys.IsKeyUp(Keys.F5))
                     {
                         hudMapManager["File"].ModifyField("Title", "Load");
@@ -304,6 +307,7 @@ namespace Natur
                                             {
                                                 case "Start":
                                                     StartSimulation();
+                                                    mouse = Mouse.GetState();
                                                     break;
                                             }
                                         }
