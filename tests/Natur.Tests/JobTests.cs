@@ -417,8 +417,10 @@ namespace Natur.Tests
                 editor.Sector.ModifyObject( 2 * Vector3.Right, relay );
                 editor.Click( "hudAnimation", "AnimationControl", "ApplyState" );
                 Assert.Equal( 2, animation.Frames.Length );
+                Assert.Contains( "F1", panel["FrameSelect"].FieldNames );
                 editor.Click( "hudAnimation", "AnimationControl", "Stop" );
                 Assert.Equal( start, relay.Position );
+                Assert.Equal( timeline.X, panel["FrameSelect"]["Ticker"].DrawRect.X );
 
                 editor.Click( "hudAnimation", "AnimationControl", "Play" );
                 editor.Frame( animation.Frames[1].TimePosition / 2 );
@@ -428,8 +430,10 @@ namespace Natur.Tests
                 editor.Click( "hudTransform", "System", "ToggleWindow" );
                 editor.Click( "hudAnimation", "TimeControl", "IncreaseTime" );
                 Assert.Equal( 5.25f, animation.Duration );
+                editor.Click( "hudAnimation", "AnimationControl", "NewFrame" );
                 editor.Click( "hudAnimation", "FrameSelect", "F1" );
                 Assert.Contains( animation.Frames[1], editor.Selected );
+                editor.Call( "AddSelected", new object[] { new MapEntity[] { animation.Frames[2] } } );
                 editor.Click( "hudAnimation", "AnimationControl", "DeleteFrame" );
                 Assert.Single( animation.Frames );
                 editor.Click( "hudAnimation", "AnimationControl", "DeleteAnimation" );

@@ -747,7 +747,7 @@ namespace Natur
                                                                 float rangeEnd = aFrame.TimePosition + PLANE_NEAR;
 
                                                                 dAnim.DeleteRange(rangeBegin, rangeEnd);
-                                                                RemoveSelected(ObjectType.Frame);
+                                                                RemoveSelected(frameEnt);
                                                             }
                                                             else
                                                                 keepChecking = false;
@@ -778,6 +778,7 @@ namespace Natur
                                                     {
                                                         Animation staAnim = staEnt as Animation;
                                                         staAnim.BakeState(autoState, lstSelected.ToArray());
+                                                        UpdateAnimationView();
                                                     }
                                                     break;
 
@@ -805,6 +806,7 @@ namespace Natur
                                                         mainMap[currentSector].DeactivateObject(stopAnim);
                                                         stopAnim.Reset();
                                                         mainMap[currentSector].SetAnimation(stopAnim.PlayPosition, stopAnim);
+                                                        UpdateAnimationView();
                                                     }
                                                     break;
                                             }
