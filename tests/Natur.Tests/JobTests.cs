@@ -466,6 +466,11 @@ namespace Natur.Tests
                 editor.Click( "hudTrigger", "Main", "DeleteTrigger" );
                 Assert.Empty( editor.Sector.Triggers );
                 Assert.DoesNotContain( "0", panel["TriggerSelect"].FieldNames );
+                Assert.DoesNotContain( "IncreaseOccurrences", editor.Hud( "hudMapManager" )["ObjectInfo"].FieldNames );
+                editor.Click( "hudTrigger", "Main", "NewTrigger" );
+                editor.Click( "hudTrigger", "CreateTrigger", "Ok" );
+                editor.Click( "hudTrigger", "Main", "DeleteTrigger" );
+                Assert.Empty( editor.Sector.Triggers );
             } );
         }
 

@@ -930,7 +930,10 @@ namespace Natur
                                             case "DeleteTrigger":
                                                 MapEntity ent = IsSelected(ObjectType.Trigger);
                                                 if (ent != null)
+                                                {
                                                     mainMap[currentSector].DeleteObject(ent);
+                                                    RemoveSelected(ent);
+                                                }
                                                 UpdateTriggerView();
                                                 break;
                                         }
