@@ -113,6 +113,7 @@ namespace Natur.Tests
                 editor.Sector.AddStructure( cube, indices, Vector3.Zero, Vector3.Forward, Vector3.Up, Vector2.Zero, Vector2.One, 1, 1, 1 );
                 MapEntity moving = editor.Sector.AddStructure( new CustomVD[5], indices, Vector3.One, Vector3.Forward, Vector3.Up, Vector2.Zero, Vector2.One, 1, 1, 1 );
                 ( (Animation)editor.Sector.AddAnimation() ).AddObject( moving );
+                editor.Sector.AddInteractiveStructure( new CustomVD[3], indices, Vector3.Zero, Vector3.Forward, Vector3.Up, Vector2.Zero, Vector2.One, 1, 1, 1, BoundType.Box );
                 editor.Click( "hudMapManager", "Main", "Export" );
                 MapData data;
                 using( XmlReader reader = XmlReader.Create( editor.SavedFile( "Exports", "Exported_0.xml" ) ) )
@@ -120,8 +121,18 @@ namespace Natur.Tests
                     data = IntermediateSerializer.Deserialize<MapData>( reader, null );
                 }
                 Assert.Equal( 8, data.arySectorData[0].Vertices.Length );
-                Assert.Equal( 5, data.arySectorData[0].DVertices.Length );
-                Assert.Equal( new short[] { 0, 1, 2 }, data.arySectorData[0].DIndices );
+                Assert.Equal( 8, data.arySectorData[0].DVertices.Length );
+                Assert.Equal( new short[] { 0, 1, 2, 5, 6, 7 }, data.arySectorData[0].DIndices );
+                StructureData interactive = data.arySectorData[0].Structures[2];
+                Assert.Equal( new[] { 5, 3 }, new[] { interactive.StartVertex, interactive.StartIndex } );
+
+                // No storage device (the selector cancelled): Export, Save and Load do nothing
+                editor.Set( "storageDevice", null );
+                editor.Click( "hudMapManager", "Main", "Export" );
+                editor.Release( Keys.F8 );
+                editor.Release( Keys.F5 );
+                editor.Click( "hudMapManager", "File", "Ok" );
+                Assert.Single( Directory.GetFiles( Path.GetDirectoryName( editor.SavedFile( "Exports", "Exported_0.xml" ) ) ) );
             } );
         }
 
@@ -255,6 +266,14 @@ namespace Natur.Tests
                 Light light = Assert.IsType<Light>( Assert.Single( editor.Selected ) );
                 Assert.Equal( editor.Get<Vector3>( "structPosition" ), light.Position );
                 Assert.Equal( 6, editor.Sector.Entities.Count );
+                editor.Click( 1250, 300 );
+                editor.Click( "hudConstruction", "Main", "Box" );
+                editor.Click( "hudConstruction", "Main", "AddStructure" );
+                editor.Click( "hudCreateStructure", "BaseType", "Wall" );
+                editor.Click( "hudCreateStructure", "Confirmation", "Ok" );
+                editor.Click( "hudConstruction", "Main", "AddLocation" );
+                LocationBox room = Assert.IsType<LocationBox>( Assert.Single( editor.Selected ) );
+                Assert.Equal( 2 * editor.Sector.Structures[0].DRadius, room.DRadius, 3 );
                 editor.Click( "hudConstruction", "Main", "AddInteractive" );
                 Assert.Equal( "Interactive Structures have been temporarily disabled.", Text( editor.Hud( "hudMapManager" )["Message"], "Text" ) );
             } );
@@ -310,10 +329,18 @@ namespace Natur.Tests
                 editor.Click( "hudConstruction", "Main", "VertexSnap" );
                 Assert.False( editor.Get<bool>( "vSnap" ) );
 
+                InteractiveStructure crate = (InteractiveStructure)editor.Sector.AddInteractiveStructure( new CustomVD[3], new short[] { 0, 1, 2 },
+                    Vector3.Zero, Vector3.Forward, Vector3.Up, Vector2.Zero, Vector2.One, 1, 1, 1, BoundType.Box );
                 editor.Call( "AddSelected", new object[] { new MapEntity[] { wall, relay } } );
                 editor.Release( Keys.Delete );
                 Assert.Empty( editor.Sector.Structures );
                 Assert.Empty( editor.Sector.Relays );
+                Assert.Equal( new[] { 0, 0 }, new[] { crate.StartVertex, crate.StartIndex } );
+                Assert.Equal( new short[] { 0, 1, 2 }, editor.Sector.Indices );
+                editor.Call( "AddSelected", new object[] { new MapEntity[] { crate } } );
+                editor.Release( Keys.Delete );
+                Assert.Empty( editor.Sector.Interactives );
+                Assert.Empty( editor.Sector.Vertices );
             } );
         }
 

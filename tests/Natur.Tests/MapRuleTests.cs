@@ -132,6 +132,11 @@ namespace Natur.Tests
             Assert.True( always.IsActive );
             sector.ResetObject( twice );
             Assert.False( twice.IsActive );
+
+            Trigger fresh = (Trigger)sector.AddTimedTrigger( target, 1f, 1 );
+            sector.ActivateObject( fresh );
+            sector.Update( 0.5f );
+            Assert.False( target.IsActive );
         }
 
         [Fact]
@@ -254,7 +259,12 @@ namespace Natur.Tests
             Assert.False( block.IsPinned || box.IsPinned );
             Assert.DoesNotContain( group, sector.Entities );
 
-            sector.DeleteObject( sector.PinObjects( block, box ) );
+            PinnedStructure emptied = (PinnedStructure)sector.PinObjects( block, box );
+            sector.DeleteObject( block );
+            sector.DeleteObject( box );
+            Assert.True( System.Threading.Tasks.Task.Run( () => Map.GetDimensionedStructure( emptied ) ).Wait( 5000 ) );
+
+            sector.DeleteObject( sector.PinObjects( Block( sector, Vector3.Zero ), sector.AddBound( Vector3.Zero, 1 ) ) );
             Assert.Empty( sector.Structures );
             Assert.Empty( sector.Bounds );
             Assert.Empty( sector.Vertices );

@@ -117,7 +117,7 @@ namespace Natur
         }
         private void SaveMap()
         {
-            if ( storageDevice.IsConnected )
+            if ( storageDevice != null && storageDevice.IsConnected )
             {
                 // File name generation
                 string fileName = "Map_";
@@ -266,7 +266,7 @@ namespace Natur
             float fElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             // EVERYTHING
-            ProcessInput( (int)fElapsed );
+            ProcessInput( (int)( fElapsed * 1000 ) );
             for ( int s = 0; s < mainMap.SectorCount; s++ )
                 mainMap[s].Update( fElapsed );
             camera.Update( fElapsed );
@@ -447,7 +447,7 @@ namespace Natur
             }
 
             hudMapManager["File"].EnableLineTrack = true;
-            if ( storageDevice.IsConnected )
+            if ( storageDevice != null && storageDevice.IsConnected )
             {
                 var result = storageDevice.BeginOpenContainer( "Maps", null, null );
 

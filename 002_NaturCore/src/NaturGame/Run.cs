@@ -584,7 +584,7 @@ namespace Natur
                                             case "AddLocation":
                                                 MapEntity locEnt;
                                                 if (structBound == BoundType.Box)
-                                                    locEnt = mainMap[currentSector].AddLocation(structPosition, structForward, structUp, 2*structW, 2*structH, 2*structW);
+                                                    locEnt = mainMap[currentSector].AddLocation(structPosition, structForward, structUp, 2*structW, 2*structH, 2*structD);
                                                 else
                                                     locEnt = mainMap[currentSector].AddLocation(structPosition, structW + structH + structD);
                                                 ClearSelected(ObjectType.Animation);

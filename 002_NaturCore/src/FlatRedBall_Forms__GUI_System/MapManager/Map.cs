@@ -312,7 +312,19 @@ namespace Natur.MapManager
                     }
                 }
 
-                Structures.RemoveAt(removeIndex);
+                for (int intIndex = 0; intIndex < Interactives.Count; intIndex++)
+                {
+                    if (Interactives[intIndex].StartVertex > removeStruct.StartVertex)
+                    {
+                        Interactives[intIndex].StartVertex -= removeStruct.VertexCount;
+                        Interactives[intIndex].StartIndex -= removeStruct.IndexCount;
+                    }
+                }
+
+                if (removeStruct is InteractiveStructure)
+                    Interactives.Remove((InteractiveStructure)removeStruct);
+                else
+                    Structures.RemoveAt(removeIndex);
                 Vertices.Clear(); Vertices.AddRange(copyVert);
                 Indices = copyInd;
             }
@@ -1838,7 +1850,7 @@ namespace Natur.MapManager
                 List<MapEntity> aryPinned = new List<MapEntity>(((IPin)fromSelected).Pinned);
 
                 bool isFinished = false;
-                while (!isFinished)
+                while (!isFinished && aryPinned.Count > 0)
                 {
                     for (int j = 0; j < aryPinned.Count; j++)
                     {
@@ -2840,9 +2852,19 @@ namespace Natur.MapManager
                 {
                     InteractiveStructure tempInt = loopSector.Interactives[i];
                     loopSector.ResetObject(tempInt);
+                    staticOffset = listAniVerts.Count;
+                    for (int j = tempInt.StartVertex; j < tempInt.StartVertex + tempInt.VertexCount; j++)
+                    {
+                        listAniVerts.Add(loopSector.Vertices[j]);
+                    }
+                    indexCopyCount = listAniInds.Count;
+                    for (int j = tempInt.StartIndex; j < tempInt.StartIndex + tempInt.IndexCount; j++)
+                    {
+                        listAniInds.Add((short)(loopSector.Indices[j] + (staticOffset - tempInt.StartVertex)));
+                    }
                     newStructData[loopSector.Structures.Count + i] = new StructureData(tempInt.ID, tempInt.Position, tempInt.Forward, tempInt.Up,
                         tempInt.WRadius, tempInt.HRadius, tempInt.DRadius,
-                        tempInt.StartVertex, tempInt.VertexCount, tempInt.StartIndex, tempInt.IndexCount,
+                        staticOffset, tempInt.VertexCount, indexCopyCount, tempInt.IndexCount,
                         tempInt.TexStart, tempInt.TexDimension, tempInt.BoundType, true);
                 }
 
@@ -2873,6 +2895,8 @@ namespace Natur.MapManager
         public void Unload()
         {
             mapManager.Unload();
+            aryEffects[EFFECT_SPAWN].Dispose(); aryEffects[EFFECT_RELAY].Dispose();
+            stateWireframe.Dispose(); stateNoCull.Dispose();
         }
 
         public void Update(float tSeconds)

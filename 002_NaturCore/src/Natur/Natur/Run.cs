@@ -22,19 +22,20 @@ namespace Natur
     {
         private void LoadMap(string fileName)
         {
-            if (storageDevice.IsConnected)
+            if (storageDevice != null && storageDevice.IsConnected)
             {    //Open the Maps folder that our maps are in
                 IAsyncResult asyncResult = storageDevice.BeginOpenContainer("Maps", null, null);
                 asyncResult.AsyncWaitHandle.WaitOne();
 
                 //Get the folder
-                StorageContainer container = storageDevice.EndOpenContainer(asyncResult);
+                using StorageContainer container = storageDevice.EndOpenContainer(asyncResult);
 
                 //Check if our file exists
                 if (container.FileExists(fileName))
                 {
-                    Stream stream = container.OpenFile(fileName, FileMode.Open);
-                    MapData data = IntermediateSerializer.Deserialize<MapData>(XmlReader.Create(stream), fileName);
+                    using Stream stream = container.OpenFile(fileName, FileMode.Open);
+                    using XmlReader reader = XmlReader.Create(stream);
+                    MapData data = IntermediateSerializer.Deserialize<MapData>(reader, fileName);
 
                     mainMap.LoadMap(data, aryEffects[2]);
                     currentSector = 0; ClearSelected(); hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());

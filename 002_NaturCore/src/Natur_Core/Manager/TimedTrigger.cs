@@ -19,12 +19,14 @@ namespace Natur.MapManager
             : base( newTarget )
         {
             Delay = newDelay;
+            currentDelay = newDelay;
         }
 
         public TimedTrigger( MapEntity newTarget, float newDelay, int newOccurrences )
             : base( newTarget, newOccurrences )
         {
             Delay = newDelay;
+            currentDelay = newDelay;
         }
 
         #endregion Constructors

@@ -459,7 +459,7 @@ namespace Natur
         }
         private void ExportMap()
         {
-            if (storageDevice.IsConnected)
+            if (storageDevice != null && storageDevice.IsConnected)
             {
                 String fileName = "Exported_";
                 Int32 i = 0;
