@@ -642,8 +642,14 @@ namespace GameComponents
                            DepthStencilState.Default,
                            RasterizerState.CullCounterClockwise,
                            currentField.FieldEffect);
-                        dctFields[s].Draw(drawBatch);
-                        drawBatch.End();
+                        try
+                        {
+                            dctFields[s].Draw(drawBatch);
+                        }
+                        finally
+                        {
+                            drawBatch.End();
+                        }
                     }
                     catch
                     {
@@ -665,7 +671,10 @@ namespace GameComponents
                 try
                 {
                     Field fieldToModify = dctFields[fieldName];
+                    Point oldLocation = fieldToModify.DrawRect.Location;
                     Align(alignH, alignV, WndRect, ref fieldToModify.DrawRect, borderSize);
+                    if (fieldToModify is CustomField)
+                        ((CustomField)fieldToModify).TitleRect.Offset(fieldToModify.DrawRect.Location - oldLocation);
                     dctFields[fieldName] = fieldToModify;
                 }
                 catch
@@ -738,6 +747,11 @@ namespace GameComponents
             {
                 try
                 {
+                    if (dctFields[fieldName] is CustomField)
+                    {
+                        ((CustomField)dctFields[fieldName]).Image = newImage;
+                        return;
+                    }
                     ImageField IF = (ImageField)dctFields[fieldName];
                     IF.Image = newImage;
                     dctFields[fieldName] = IF;
@@ -757,8 +771,11 @@ namespace GameComponents
                 try
                 {
                     Field fieldToModify = dctFields[fieldName];
+                    Point oldLocation = fieldToModify.DrawRect.Location;
                     fieldToModify.DrawRect.X = (int)newPosition.X;
                     fieldToModify.DrawRect.Y = (int)newPosition.Y;
+                    if (fieldToModify is CustomField)
+                        ((CustomField)fieldToModify).TitleRect.Offset(fieldToModify.DrawRect.Location - oldLocation);
                     dctFields[fieldName] = fieldToModify;
                 }
                 catch
@@ -773,12 +790,28 @@ namespace GameComponents
             /// <param name="newText">The new text to use</param>
             public void ModifyField(string fieldName, String newText)
             {
-                TextField TF = (TextField)dctFields[fieldName];
-                Vector2 newSize = TF.Font.MeasureString(newText);
-                TF.DrawRect.Width = (int)newSize.X;
-                TF.DrawRect.Height = (int)newSize.Y;
-                TF.Text = newText;
-                dctFields[fieldName] = TF;
+                try
+                {
+                    if (dctFields[fieldName] is CustomField)
+                    {
+                        CustomField CF = (CustomField)dctFields[fieldName];
+                        Vector2 titleSize = CF.Font.MeasureString(newText);
+                        CF.TitleRect.Width = (int)titleSize.X;
+                        CF.TitleRect.Height = (int)titleSize.Y;
+                        CF.Text = newText;
+                        return;
+                    }
+                    TextField TF = (TextField)dctFields[fieldName];
+                    Vector2 newSize = TF.Font.MeasureString(newText);
+                    TF.DrawRect.Width = (int)newSize.X;
+                    TF.DrawRect.Height = (int)newSize.Y;
+                    TF.Text = newText;
+                    dctFields[fieldName] = TF;
+                }
+                catch
+                {
+                    MessageBox.Show(fieldName + " is not present.");
+                }
             }
             #endregion
             #region Out-flow based Fields (Columns and Lines)

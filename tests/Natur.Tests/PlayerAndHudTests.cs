@@ -1,5 +1,6 @@
 using GameComponents;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Natur.MapManager;
 using Xunit;
 
@@ -125,6 +126,45 @@ namespace Natur.Tests
             Assert.Equal( new Point( 5, 19 ), window["C"].DrawRect.Location );
             Assert.Equal( "B", window.Click( new Rectangle( 30, 6, 1, 1 ) ) );
             Assert.Null( window.Click( new Rectangle( 200, 200, 1, 1 ) ) );
+        }
+
+        [Fact]
+        public void ACustomFieldsTitleMovesWithItAndTakesNewText()
+        {
+            Editor.Run( editor =>
+            {
+                HUD hud = new HUD( null, new Rectangle( 0, 0, 400, 200 ), 5 );
+                hud.CreateWindow( "Main", 200, 100, 5, Alignment.NW, Alignment.NW );
+                HUD.Window window = hud["Main"];
+                window.CreateCustomField( "Ok", null, null, 80, 20, Color.White, editor.Get<SpriteFont[]>( "aryFonts" )[1], "Ok", Color.White,
+                    Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                HUD.CustomField ok = (HUD.CustomField)window["Ok"];
+                Point title = ok.TitleRect.Location - ok.DrawRect.Location;
+
+                hud.Rect = new Rectangle( 30, 40, 400, 200 );
+                Assert.Equal( new Point( 40, 50 ), ok.DrawRect.Location );
+                Assert.Equal( title, ok.TitleRect.Location - ok.DrawRect.Location );
+                window.ModifyField( "Ok", Alignment.SE, Alignment.SE );
+                Assert.Equal( title, ok.TitleRect.Location - ok.DrawRect.Location );
+
+                window.ModifyField( "Ok", "Cancel" );
+                Assert.Equal( "Cancel", ok.Text );
+                window.ModifyField( "Missing", "Cancel" );
+            } );
+        }
+
+        [Fact]
+        public void AFieldThatFailsToDrawLeavesTheBatchEnded()
+        {
+            Editor.Run( editor =>
+            {
+                SpriteBatch batch = new SpriteBatch( editor.Game.GraphicsDevice );
+                HUD.Window window = new HUD.Window( new Rectangle( 0, 0, 100, 100 ), 0 );
+                window.CreateImageField( "NoImage", null, null, 10, 10, Color.White, Alignment.NW, Alignment.NW, false );
+                window.Draw( batch );
+                batch.Begin();
+                batch.End();
+            } );
         }
     }
 }
