@@ -79,13 +79,13 @@ namespace Natur
                         player.Strafe(1f);
                     if (keys.IsKeyDown(Keys.D))
                         player.Strafe(-1f);
-                    if (keys.IsKeyDown((Keys)MENU_BASE_SPHERE))
+                    if (keys.IsKeyDown(Keys.Up))
                         player.Fly(1f);
-                    if (keys.IsKeyDown((Keys)MENU_UNPIN))
+                    if (keys.IsKeyDown(Keys.Down))
                         player.Fly(-1f);
-                    if (keys.IsKeyDown((Keys)MENU_BASE_BOX))
+                    if (keys.IsKeyDown(Keys.Left))
                         player.Turn(1f);
-                    if (keys.IsKeyDown((Keys)MENU_QUICK_GUIDE))
+                    if (keys.IsKeyDown(Keys.Right))
                         player.Turn(-1f);
 
                     // Object manipulation
@@ -103,7 +103,7 @@ namespace Natur
                         }
 
                         // Axis shifting
-                        if (keys.IsKeyDown(Keys.NumPad6) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad6) && keys.IsKeyUp(Keys.NumPad6))
+                        if (keys.IsKeyDown(Keys.NumPad6) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad6) && keys.IsKeyUp(Keys.NumPad6))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(scaleSpeed, 0, 0, lstSelected.ToArray());
@@ -112,7 +112,7 @@ namespace Natur
                             else
                                 mainMap[currentSector].ModifyObject(Vector3.Right * shiftSpeed, lstSelected.ToArray());
                         }
-                        if (keys.IsKeyDown(Keys.NumPad4) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad4) && keys.IsKeyUp(Keys.NumPad4))
+                        if (keys.IsKeyDown(Keys.NumPad4) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad4) && keys.IsKeyUp(Keys.NumPad4))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(-scaleSpeed, 0, 0, lstSelected.ToArray());
@@ -121,7 +121,7 @@ namespace Natur
                             else
                                 mainMap[currentSector].ModifyObject(-Vector3.Right* shiftSpeed, lstSelected.ToArray());
                         }
-                        if (keys.IsKeyDown(Keys.NumPad8) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad8) && keys.IsKeyUp(Keys.NumPad8))
+                        if (keys.IsKeyDown(Keys.NumPad8) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad8) && keys.IsKeyUp(Keys.NumPad8))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(0, scaleSpeed, 0, lstSelected.ToArray());
@@ -130,7 +130,7 @@ namespace Natur
                             else
                                 mainMap[currentSector].ModifyObject(Vector3.Up * shiftSpeed, lstSelected.ToArray());
                         }
-                        if (keys.IsKeyDown(Keys.NumPad2) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad2) && keys.IsKeyUp(Keys.NumPad2))
+                        if (keys.IsKeyDown(Keys.NumPad2) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad2) && keys.IsKeyUp(Keys.NumPad2))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(0, -scaleSpeed, 0, lstSelected.ToArray());
@@ -139,7 +139,7 @@ namespace Natur
                             else
                                 mainMap[currentSector].ModifyObject(-Vector3.Up* shiftSpeed, lstSelected.ToArray());
                         }
-                        if (keys.IsKeyDown(Keys.NumPad9) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad9) && keys.IsKeyUp(Keys.NumPad9))
+                        if (keys.IsKeyDown(Keys.NumPad9) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad9) && keys.IsKeyUp(Keys.NumPad9))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(0, 0, scaleSpeed, lstSelected.ToArray());
@@ -148,7 +148,7 @@ namespace Natur
                             else
                                 mainMap[currentSector].ModifyObject(Vector3.Backward * shiftSpeed, lstSelected.ToArray());
                         }
-                        if (keys.IsKeyDown(Keys.NumPad7) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND) || keys.IsKeyDown((Keys)MENU_LAYER_BOUND) && baseKey.IsKeyDown(Keys.NumPad7) && keys.IsKeyUp(Keys.NumPad7))
+                        if (keys.IsKeyDown(Keys.NumPad7) && keys.IsKeyUp(Keys.Space) || keys.IsKeyDown(Keys.Space) && baseKey.IsKeyDown(Keys.NumPad7) && keys.IsKeyUp(Keys.NumPad7))
                         {
                             if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                 mainMap[currentSector].ModifyObject(0, 0, -scaleSpeed, lstSelected.ToArray());
@@ -171,7 +171,7 @@ namespace Natur
                                 mainMap[currentSector].ModifyObject(-scaleSpeed, false, lstSelected.ToArray());
 
                         // Object removal
-                        if (baseKey.IsKeyDown((Keys)MENU_ADD_INTERACTIVE) && keys.IsKeyUp((Keys)MENU_ADD_INTERACTIVE))
+                        if (baseKey.IsKeyDown(Keys.Delete) && keys.IsKeyUp(Keys.Delete))
                         {
                             List<MapEntity> lstPrevSelected = new List<MapEntity>();
                             bool keepChecking = true;
@@ -1233,7 +1233,7 @@ namespace Natur
                     break;
                 case GameState.Simulating:
                     #region Keyboard Inputs
-                    if (baseKey.IsKeyDown((Keys)MENU_EYE) && keys.IsKeyUp((Keys)MENU_EYE))
+                    if (baseKey.IsKeyDown(Keys.Escape) && keys.IsKeyUp(Keys.Escape))
                         StopSimulation();
                     #endregion
 
@@ -1262,21 +1262,21 @@ namespace Natur
                         camera.Strafe(1f);
                     if (keys.IsKeyDown(Keys.D))
                         camera.Strafe(-1f);
-                    if (keys.IsKeyDown((Keys)MENU_BASE_SPHERE))
+                    if (keys.IsKeyDown(Keys.Up))
                         camera.LookVertical(1f);
-                    if (keys.IsKeyDown((Keys)MENU_UNPIN))
+                    if (keys.IsKeyDown(Keys.Down))
                         camera.LookVertical(-1f);
-                    if (keys.IsKeyDown((Keys)MENU_BASE_BOX))
+                    if (keys.IsKeyDown(Keys.Left))
                         camera.Turn(1f);
-                    if (keys.IsKeyDown((Keys)MENU_QUICK_GUIDE))
+                    if (keys.IsKeyDown(Keys.Right))
                         camera.Turn(-1f);
                     if (baseKey.IsKeyUp(Keys.LeftShift) && baseKey.IsKeyUp(Keys.RightShift) && (keys.IsKeyDown(Keys.LeftShift) || keys.IsKeyDown(Keys.RightShift)))
                         camera.MovementType = MoveType.Run;
                     else if ((baseKey.IsKeyDown(Keys.LeftShift) || baseKey.IsKeyDown(Keys.RightShift)) && keys.IsKeyUp(Keys.LeftShift) && keys.IsKeyUp(Keys.RightShift))
                         camera.MovementType = MoveType.Walk;
-                    if (baseKey.IsKeyUp((Keys)MENU_LAYER_BOUND) && keys.IsKeyDown((Keys)MENU_LAYER_BOUND))
+                    if (baseKey.IsKeyUp(Keys.Space) && keys.IsKeyDown(Keys.Space))
                         camera.MovementType = MoveType.Slide;
-                    else if (baseKey.IsKeyDown((Keys)MENU_LAYER_BOUND) && keys.IsKeyUp((Keys)MENU_LAYER_BOUND))
+                    else if (baseKey.IsKeyDown(Keys.Space) && keys.IsKeyUp(Keys.Space))
                     {
                         camera.RestoreMovementType();
                         camera.Jump();
