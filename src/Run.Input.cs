@@ -339,8 +339,8 @@ namespace Natur
                                                 break;
                                             case "LessenF":
                                                 ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)selEnt).Friction/2*1000)/1000;
-                                                if (((Bound)selEnt).Friction < GRID_MINOR)
-                                                    ((Bound)selEnt).Friction = GRID_MINOR;
+                                                if (((Bound)selEnt).Friction < 0.001f)
+                                                    ((Bound)selEnt).Friction = 0.001f;
                                                 break;
                                             case "IncreaseF":
                                                 ((Bound)selEnt).Friction = (float)Math.Floor(((Bound)selEnt).Friction * 2 * 1000) / 1000;
@@ -368,10 +368,10 @@ namespace Natur
                                                 break;
                                             case "LessenSpawnDelay":
                                                 if (((Spawn)selEnt).Delay > 0)
-                                                    ((Spawn)selEnt).Delay = ((Spawn)selEnt).Delay - GRID_MAJOR;
+                                                    ((Spawn)selEnt).Delay = ((Spawn)selEnt).Delay - 0.25f;
                                                 break;
                                             case "IncreaseSpawnDelay":
-                                                ((Spawn)selEnt).Delay = ((Spawn)selEnt).Delay + GRID_MAJOR;
+                                                ((Spawn)selEnt).Delay = ((Spawn)selEnt).Delay + 0.25f;
                                                 break;
 
                                             case "LessenCommand":
@@ -383,10 +383,10 @@ namespace Natur
                                                 break;
                                             case "LessenDelay":
                                                 if (((TimedTrigger)selEnt).Delay > 0)
-                                                    ((TimedTrigger)selEnt).Delay = ((TimedTrigger)selEnt).Delay - GRID_MAJOR;
+                                                    ((TimedTrigger)selEnt).Delay = ((TimedTrigger)selEnt).Delay - 0.25f;
                                                 break;
                                             case "IncreaseDelay":
-                                                ((TimedTrigger)selEnt).Delay = ((TimedTrigger)selEnt).Delay + GRID_MAJOR;
+                                                ((TimedTrigger)selEnt).Delay = ((TimedTrigger)selEnt).Delay + 0.25f;
                                                 break;
                                             case "LessenOccurrences":
                                                 if (((Trigger)selEnt).Occurences > 0)
@@ -743,8 +743,8 @@ namespace Natur
                                                             if (frameEnt != null)
                                                             {
                                                                 AnimationFrame aFrame = frameEnt as AnimationFrame;
-                                                                float rangeBegin = aFrame.TimePosition - PLANE_NEAR;
-                                                                float rangeEnd = aFrame.TimePosition + PLANE_NEAR;
+                                                                float rangeBegin = aFrame.TimePosition - 0.01f;
+                                                                float rangeEnd = aFrame.TimePosition + 0.01f;
 
                                                                 dAnim.DeleteRange(rangeBegin, rangeEnd);
                                                                 RemoveSelected(frameEnt);
@@ -881,7 +881,7 @@ namespace Natur
                                             MapEntity ent = IsSelected(ObjectType.Animation);
                                             if (ent != null)
                                             {
-                                                float increaseAmt = GRID_MAJOR;
+                                                float increaseAmt = 0.25f;
                                                 if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                                     increaseAmt = 1f;
 

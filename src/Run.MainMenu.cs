@@ -94,7 +94,7 @@ namespace Natur
             #region MapManager HUD Windows
             #region Initialize HUD
 
-            hudMapManager = new HUD( spriteBatch, new Rectangle( safeArea.X, safeArea.Y, safeArea.Width, (int)( 0.15f * safeArea.Height ) ), MENU_BAKE_LIGHT);
+            hudMapManager = new HUD( spriteBatch, new Rectangle( safeArea.X, safeArea.Y, safeArea.Width, (int)( 0.15f * safeArea.Height ) ), 10);
 
             #endregion
             #region Initialize Windows
@@ -107,10 +107,10 @@ namespace Natur
                 hudMapManager[ "System" ].WndRect.Width, hudMapManager[ "System" ].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false );
             hudMapManager["System"].CreateImageField("ToggleVCT", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
-                microRectangle.Width, (int)( GRID_MAJOR * microRectangle.Height ), Color.White, Alignment.LEFT, Alignment.RIGHT, true);
+                microRectangle.Width, (int)( 0.25f * microRectangle.Height ), Color.White, Alignment.LEFT, Alignment.RIGHT, true);
 
             hudMapManager.CreateWindow( "Main", (int)( 0.15f * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
-                MENU_BAKE_LIGHT, Alignment.LEFT, Alignment.CENTER );
+                10, Alignment.LEFT, Alignment.CENTER );
 
             // Background image
             hudMapManager["Main"].CreateImageField("Background", aryEffects[0], aryTextures[3],
@@ -120,7 +120,7 @@ namespace Natur
             hudMapManager[ "Main" ].CreateTextField( "Title", aryEffects[ 0 ], aryFonts[ 1 ],
                 "File", Color.White, Alignment.CENTER, Alignment.NONE, false );
             hudMapManager[ "Main" ].ModifyField( "Title", new Vector2(hudMapManager["Main"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1 ));
-            hudMapManager["Main"].LineBorder = MENU_BAKE_LIGHT;
+            hudMapManager["Main"].LineBorder = 10;
             hudMapManager["Main"].EnableLineTrack = true;
             // Load
             hudMapManager["Main"].CreateCustomField("Load", aryEffects[0], aryTextures[1],
@@ -150,7 +150,7 @@ namespace Natur
                 aryFonts[1], "Help", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
 
             hudMapManager.CreateWindow("Sectors", (int)(0.15f * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
-                MENU_ARROW_DOWN, Alignment.BEFORE_CENTER, Alignment.CENTER);
+                15, Alignment.BEFORE_CENTER, Alignment.CENTER);
 
             // Background image
             hudMapManager["Sectors"].CreateImageField("Background", aryEffects[0], aryTextures[3],
@@ -181,7 +181,7 @@ namespace Natur
                 hudMapManager["Sectors"]["Previous"].DrawRect.Width, hudMapManager["Sectors"]["Previous"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
 
-            hudMapManager.CreateWindow("Simulation", (int)(GRID_MAJOR * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+            hudMapManager.CreateWindow("Simulation", (int)(0.25f * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
                 5, Alignment.CENTER, Alignment.CENTER );
 
             // Background image
@@ -206,7 +206,7 @@ namespace Natur
             hudMapManager["Simulation"].CreateTextField("GC", aryEffects[0], aryFonts[1], " ",
                 Color.White, Alignment.AFTER_CENTER, Alignment.RIGHT, false);
 
-            hudMapManager.CreateWindow("ObjectInfo", (int)( GRID_MAJOR * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
+            hudMapManager.CreateWindow("ObjectInfo", (int)( 0.25f * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
                 5, Alignment.RIGHT, Alignment.CENTER );
 
             // Background image
@@ -223,7 +223,7 @@ namespace Natur
             #region Guide
             
             hudMapManager.CreateWindow("Guide", (int)(0.75f * safeArea.Width), (int)(0.75f * safeArea.Height), 
-                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.NONE );
+                20, Alignment.LEFT, Alignment.NONE );
             hudMapManager["Guide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["Guide"].IsVisible = false;
             hudMapManager["Guide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_GUIDE],
@@ -235,7 +235,7 @@ namespace Natur
             #region About
 
             hudMapManager.CreateWindow("About", (int) ( 0.75f * safeArea.Width ), (int) ( 0.75f * safeArea.Height ), 
-                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.NONE );
+                20, Alignment.LEFT, Alignment.NONE );
             hudMapManager["About"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["About"].IsVisible = false;
             hudMapManager["About"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_ABOUT],
@@ -247,7 +247,7 @@ namespace Natur
             #region Quick Guide
 
             hudMapManager.CreateWindow("QuickGuide", (int) ( 0.5f * safeArea.Width ), (int) ( 0.6f * safeArea.Height ), 
-                MENU_VERTEX_SNAP, Alignment.RIGHT, Alignment.NONE );
+                20, Alignment.RIGHT, Alignment.NONE );
             hudMapManager["QuickGuide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["QuickGuide"].IsVisible = false;
             hudMapManager["QuickGuide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_QUICK_GUIDE],
@@ -259,7 +259,7 @@ namespace Natur
             #region Message
 
             hudMapManager.CreateWindow("Message", (int) ( 0.5f * safeArea.Width ), (int) ( 0.5f * safeArea.Height ), 
-                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.NONE );
+                20, Alignment.CENTER, Alignment.NONE );
             hudMapManager["Message"].WndRect.Y = safeArea.Y + 2 * hudMapManager.Rect.Height;
             hudMapManager["Message"].IsVisible = false;
             hudMapManager["Message"].CreateImageField("Background", aryEffects[0], aryTextures[1],
@@ -279,7 +279,7 @@ namespace Natur
             #region Load/Save
 
             hudMapManager.CreateWindow("File", (int)(0.5f * safeArea.Width), (int)(0.5f * safeArea.Height),
-                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.NONE);
+                20, Alignment.CENTER, Alignment.NONE);
             hudMapManager["File"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["File"].IsVisible = false;
             hudMapManager["File"].LineBorder = 5;
@@ -308,7 +308,7 @@ namespace Natur
 
             // Main window
             hudView.CreateWindow("Main", hudView.Rect.Width, hudView.Rect.Height,
-                MENU_BAKE_LIGHT, Alignment.CENTER, Alignment.CENTER);
+                10, Alignment.CENTER, Alignment.CENTER);
             // Background image
             hudView["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
                 hudView.Rect.Width, hudView.Rect.Height, Color.White,
@@ -317,8 +317,8 @@ namespace Natur
             hudView["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Viewing",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             hudView["Main"].EnableLineTrack = true;
-            hudView["Main"].LineBorder = MENU_BAKE_LIGHT;
-            hudView["Main"].NewLine(MENU_BAKE_LIGHT);
+            hudView["Main"].LineBorder = 10;
+            hudView["Main"].NewLine(10);
             // Layers
             hudView["Main"].CreateImageField(MapManager.LayerType.Construction.ToString(), aryEffects[0], aryTextures[MENU_LAYER_CONSTRUCTION],
                 (int)(0.55f * microRectangle.Width), (int)(0.55f * microRectangle.Height),
@@ -362,7 +362,7 @@ namespace Natur
 
             // Main window
             hudConstruction.CreateWindow("Main", hudConstruction.Rect.Width, hudConstruction.Rect.Height,
-                MENU_BAKE_LIGHT, Alignment.CENTER, Alignment.CENTER);
+                10, Alignment.CENTER, Alignment.CENTER);
             // Background image
             hudConstruction["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
                 hudConstruction.Rect.Width, hudConstruction.Rect.Height, Color.White,
@@ -371,8 +371,8 @@ namespace Natur
             hudConstruction["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Construction",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             hudConstruction["Main"].EnableLineTrack = true;
-            hudConstruction["Main"].LineBorder = MENU_BAKE_LIGHT;
-            hudConstruction["Main"].NewLine(MENU_BAKE_LIGHT);
+            hudConstruction["Main"].LineBorder = 10;
+            hudConstruction["Main"].NewLine(10);
             // Tools
             hudConstruction["Main"].CreateImageField("Paint", aryEffects[0], aryTextures[MENU_PAINT],
                 (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
@@ -436,7 +436,7 @@ namespace Natur
 
             // Main window
             hudTexture.CreateWindow("Main", hudTexture.Rect.Width, hudTexture.Rect.Height,
-                MENU_PALETTE_1, Alignment.CENTER, Alignment.CENTER);
+                30, Alignment.CENTER, Alignment.CENTER);
             // Background image
             hudTexture["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
                 hudTexture["Main"].WndRect.Width, hudTexture["Main"].WndRect.Height,
@@ -448,13 +448,13 @@ namespace Natur
             hudTexture["Main"].CreateImageField("ActiveTex", aryEffects[0], aryRenderTargets[0],
                 (int)(hudTexture["Main"].WndRect.Width * 0.55f), (int)(hudTexture["Main"].WndRect.Height * 0.35f),
                 Color.White, Alignment.CENTER, Alignment.LEFT, true);
-            hudTexture["Main"].Border = MENU_BAKE_LIGHT;
+            hudTexture["Main"].Border = 10;
             // Palette
             hudTexture["Main"].CreateImageField("TexPreview", aryEffects[1], aryTextures[MENU_PALETTE_1],
                 (int)(hudTexture["Main"].WndRect.Width * 0.7f), (int)(hudTexture["Main"].WndRect.Height * 0.4f),
                 Color.White, Alignment.CENTER, Alignment.RIGHT, true);
             hudTexture["Main"].CreateImageField("PreviousPalette", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
-                (int)(GRID_MAJOR * microRectangle.Width), (int)(GRID_MAJOR * microRectangle.Height),
+                (int)(0.25f * microRectangle.Width), (int)(0.25f * microRectangle.Height),
                 Color.White, Alignment.LEFT, Alignment.RIGHT, true);
             hudTexture["Main"].CreateImageField("NextPalette", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
                 hudTexture["Main"]["PreviousPalette"].DrawRect.Width, hudTexture["Main"]["PreviousPalette"].DrawRect.Height,
@@ -481,7 +481,7 @@ namespace Natur
             #region Main
 
             hudAnimation.CreateWindow("AnimationControl", hudAnimation.Rect.Width,
-                (int)(0.35f * hudAnimation.Rect.Height), MENU_BAKE_LIGHT, 
+                (int)(0.35f * hudAnimation.Rect.Height), 10, 
                 Alignment.LEFT, Alignment.LEFT );
 
             #region Background
@@ -536,7 +536,7 @@ namespace Natur
 
             // Play
             hudAnimation["AnimationControl"].CreateImageField("Play", aryEffects[0], aryTextures[MENU_PLAY],
-                (int)(0.4f * miniRectangle.Width), (int)(CAMERA_RADIUS * miniRectangle.Height), Color.White, Alignment.NONE, Alignment.NONE, true);
+                (int)(0.4f * miniRectangle.Width), (int)(1.5f * miniRectangle.Height), Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].CreateImageField("Pause", aryEffects[0], aryTextures[MENU_PAUSE],
                 hudAnimation["AnimationControl"]["Play"].DrawRect.Width, hudAnimation["AnimationControl"]["Play"].DrawRect.Height, Color.White,
                 Alignment.NONE, Alignment.NONE, true);
@@ -574,7 +574,7 @@ namespace Natur
 
             #endregion
             #region Animation State
-            hudAnimation.CreateWindow("StateSelect", hudAnimation.Rect.Width, (int)(GRID_MAJOR * hudAnimation.Rect.Height), 
+            hudAnimation.CreateWindow("StateSelect", hudAnimation.Rect.Width, (int)(0.25f * hudAnimation.Rect.Height), 
                 6, Alignment.NONE, Alignment.LEFT );
 
             #region Background
@@ -636,7 +636,7 @@ namespace Natur
             #region Buttons
 
             hudMapManager["System"].CreateImageField("ToggleAnimations", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
-                microRectangle.Width, (int)(GRID_MAJOR * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
+                microRectangle.Width, (int)(0.25f * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
             hudMapManager["System"].ModifyField("ToggleAnimations", new Vector2(hudAnimation.Rect.X, hudMapManager["System"]["ToggleAnimations"].DrawRect.Y));
 
             #endregion
@@ -653,7 +653,7 @@ namespace Natur
 
             // Main window
             hudTransform.CreateWindow("Main", hudTransform.Rect.Width, hudTransform.Rect.Height,
-                MENU_PALETTE_1, Alignment.CENTER, Alignment.CENTER);
+                30, Alignment.CENTER, Alignment.CENTER);
             // Background image
             hudTransform["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
                 hudTransform.Rect.Width, hudTransform.Rect.Height, Color.White,
@@ -690,7 +690,7 @@ namespace Natur
                     hudView.Rect.Y,
                     (int)(0.75f * (safeArea.Width - hudConstruction.Rect.Width)),
                     (int)(0.75f * (safeArea.Height - hudMapManager.Rect.Height))),
-                MENU_BAKE_LIGHT);
+                10);
 
             #region Background Window
 
@@ -707,7 +707,7 @@ namespace Natur
             #region BaseType
 
             hudCreateStructure.CreateWindow("BaseType", (int)(.35f * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.15f),
-                MENU_BAKE_LIGHT, Alignment.LEFT, Alignment.LEFT);
+                10, Alignment.LEFT, Alignment.LEFT);
             // Background
             hudCreateStructure["BaseType"].CreateImageField("Background", aryEffects[0], aryTextures[1],
                 hudCreateStructure["BaseType"].WndRect.Width, hudCreateStructure["BaseType"].WndRect.Height,
@@ -717,7 +717,7 @@ namespace Natur
                 Color.White, Alignment.CENTER, Alignment.LEFT, false);
             // Select box.
             hudCreateStructure["BaseType"].EnableLineTrack = true;
-            hudCreateStructure["BaseType"].LineBorder = MENU_BAKE_LIGHT;
+            hudCreateStructure["BaseType"].LineBorder = 10;
             hudCreateStructure["BaseType"].NewLine( hudCreateStructure["BaseType"]["Title"].DrawRect.Height );
             // Plane
             hudCreateStructure["BaseType"].CreateImageField("Plane", aryEffects[0], aryTextures[MENU_BASE_WALL],
@@ -748,7 +748,7 @@ namespace Natur
 
             #region Axis
 
-            hudCreateStructure.CreateWindow("Axis", (int)(GRID_MAJOR * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.1f), 5, 
+            hudCreateStructure.CreateWindow("Axis", (int)(0.25f * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.1f), 5, 
                 Alignment.RIGHT, Alignment.LEFT );
             // Background
             hudCreateStructure["Axis"].CreateImageField("Axis", aryEffects[0], aryTextures[1],
@@ -852,7 +852,7 @@ namespace Natur
             #region Confirmation
 
             hudCreateStructure.CreateWindow("Confirmation", (int)(0.4f * hudCreateStructure.Rect.Width), (int)( hudCreateStructure.Rect.Height * 0.2f ),
-                MENU_BAKE_LIGHT, Alignment.RIGHT, Alignment.RIGHT );
+                10, Alignment.RIGHT, Alignment.RIGHT );
             hudCreateStructure["Confirmation"].CreateCustomField("Ok", aryEffects[0], aryTextures[1], Color.White, 4, 
                 aryFonts[3], "   Ok   ", Color.White, Alignment.LEFT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
@@ -874,14 +874,14 @@ namespace Natur
             #region Buttons
 
             hudMapManager["System"].CreateImageField("ToggleTrigger", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
-                microRectangle.Width, (int)(GRID_MAJOR * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
+                microRectangle.Width, (int)(0.25f * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
             hudMapManager["System"].ModifyField("ToggleTrigger", new Vector2(hudTrigger.Rect.X, hudMapManager["System"]["ToggleTrigger"].DrawRect.Y));
 
             #endregion
             #region Trigger Selector
 
             hudTrigger.CreateWindow("TriggerSelect", hudTrigger.Rect.Width, (int)(0.75f * hudTrigger.Rect.Height),
-                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.LEFT );
+                20, Alignment.CENTER, Alignment.LEFT );
 
             #region Background
 
@@ -893,15 +893,15 @@ namespace Natur
 
             #region Selector
 
-            hudTrigger["TriggerSelect"].LineBorder = MENU_BAKE_LIGHT;
+            hudTrigger["TriggerSelect"].LineBorder = 10;
 
             #endregion
 
             #endregion
             #region Trigger Controller
 
-            hudTrigger.CreateWindow("Main", hudTrigger.Rect.Width, (int)(GRID_MAJOR * hudTrigger.Rect.Height),
-                MENU_VERTEX_SNAP, Alignment.CENTER, Alignment.RIGHT );
+            hudTrigger.CreateWindow("Main", hudTrigger.Rect.Width, (int)(0.25f * hudTrigger.Rect.Height),
+                20, Alignment.CENTER, Alignment.RIGHT );
 
             #region Background
 
@@ -927,7 +927,7 @@ namespace Natur
             #region Trigger Creation
 
             hudTrigger.CreateWindow("CreateTrigger", hudTrigger.Rect.Width, hudTrigger.Rect.Height,
-                MENU_VERTEX_SNAP, Alignment.LEFT, Alignment.LEFT);
+                20, Alignment.LEFT, Alignment.LEFT);
             hudTrigger["CreateTrigger"].IsVisible = false;
 
             #region Background

@@ -350,9 +350,9 @@ namespace Natur
                     hudAnimation["AnimationSelect"].NewLine();
 
                 if ( selectedAnim == lstAnimations[s] )
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[4], Color.White, MENU_BAKE_LIGHT, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[4], Color.White, 10, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
                 else
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[1], Color.White, MENU_BAKE_LIGHT, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[1], Color.White, 10, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
             }
 
             // REGRESH FRAMES, STATES

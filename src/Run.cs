@@ -533,7 +533,7 @@ namespace Natur
             camera.SetBound(3, new BoundingSphere(Vector3.Zero, 0.5f));
             camera.SetBound(1, new BoundingSphere(Vector3.Zero, 0.5f));
             camera.UpdateDimensions();
-            previewCamera = new Player("GalnoDor", 0, 3f * Vector3.Backward, Vector3.Forward, Vector3.Up, 4f, MoveType.Float, JOYSTICK_SPEED, 30f, 1f, 30f, 50f, 5f, 6f);
+            previewCamera = new Player("GalnoDor", 0, 3f * Vector3.Backward, Vector3.Forward, Vector3.Up, 4f, MoveType.Float, 20f, 30f, 1f, 30f, 50f, 5f, 6f);
             viewMat = camera.LookAt;
             projMat = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4 * 4f / 3f, GraphicsDevice.Viewport.AspectRatio, PLANE_NEAR, PLANE_FAR);
 
@@ -596,7 +596,7 @@ namespace Natur
         {
             DepthStencilState oldState = GraphicsDevice.DepthStencilState;
 
-            GraphicsDevice.Clear(new Color(MENU_VERTEX_SNAP, MENU_VERTEX_SNAP, MENU_VERTEX_SNAP, 255));
+            GraphicsDevice.Clear(new Color(20, 20, 20, 255));
             switch(gameState)
             {
                 case GameState.Simulating:
@@ -609,7 +609,7 @@ namespace Natur
                 {
                     UpdateMenuGraphics();
 
-                    GraphicsDevice.Clear(new Color(MENU_VERTEX_SNAP, MENU_VERTEX_SNAP, MENU_VERTEX_SNAP, 255));
+                    GraphicsDevice.Clear(new Color(20, 20, 20, 255));
                     mainMap.Draw(GraphicsDevice, viewMat, projMat, camera.Forward, showBounds, showConstruction, showLights, showLocations);
                     GraphicsDevice.DepthStencilState = stateNoDepth;
 
