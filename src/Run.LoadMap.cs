@@ -37,7 +37,7 @@ namespace Natur
                     using XmlReader reader = XmlReader.Create(stream);
                     MapData data = IntermediateSerializer.Deserialize<MapData>(reader, fileName);
 
-                    mainMap.LoadMap(data, aryEffects[2]);
+                    mainMap.LoadMap(data, aryEffects[EFFECT_SECTOR_BASIC]);
                     currentSector = 0; ClearSelected(); hudMapManager["Sectors"].ModifyField("Current", currentSector.ToString());
 
                     stream.Close();
@@ -48,7 +48,7 @@ namespace Natur
                     UpdateMenuGraphics();
 
                     //Play our sound effect
-                    arySounds[1].Play();
+                    arySounds[SND_DING].Play();
                     gameState = GameState.Normal;
                 }
             }

@@ -22,14 +22,14 @@ namespace Natur
     {
         private void LoadMainMenu()
         {
-            aryTextures[0] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkPurple");
-            aryTextures[1] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkGray");
-            aryTextures[2] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLightGray");
-            aryTextures[3] = mainMenuManager.Load<Texture2D>(@"Textures\MenuMediumBlue");
-            aryTextures[4] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBlueGray");
-            aryTextures[5] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimation");
-            aryTextures[6] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationFrame");
-            aryTextures[7] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationStructure");
+            aryTextures[MENU_DARK_PURPLE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkPurple");
+            aryTextures[MENU_DARK_GRAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuDarkGray");
+            aryTextures[MENU_LIGHT_GRAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuLightGray");
+            aryTextures[MENU_MEDIUM_BLUE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuMediumBlue");
+            aryTextures[MENU_BLUE_GRAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBlueGray");
+            aryTextures[MENU_ANIMATION] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimation");
+            aryTextures[MENU_ANIMATION_FRAME] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationFrame");
+            aryTextures[MENU_ANIMATION_STRUCTURE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAnimationStructure");
             aryTextures[MENU_ADD_LOCATION] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddLocation");
             aryTextures[MENU_ADD_SPAWN] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddSpawn");
             aryTextures[MENU_ADD_RELAY] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddRelay");
@@ -41,14 +41,14 @@ namespace Natur
             aryTextures[MENU_BOUND_BOX] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBoundBox");
             aryTextures[MENU_BOUND_SPHERE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBoundSphere");
             aryTextures[MENU_ADD_BOUND] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddBound");
-            aryTextures[8] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddStructure");
+            aryTextures[MENU_ADD_STRUCTURE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddStructure");
             aryTextures[MENU_ADD_INTERACTIVE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddInteractive");
             aryTextures[MENU_BASE_WALL] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddWall");
             aryTextures[MENU_BASE_CONE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddCone");
             aryTextures[MENU_BASE_CYLINDER] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddCylinder");
             aryTextures[MENU_BASE_BOX] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddBox");
             aryTextures[MENU_BASE_SPHERE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddSphere");
-            aryTextures[9] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddLight");
+            aryTextures[MENU_ADD_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddLight");
             aryTextures[MENU_ADD_DIRECT_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuAddDirectLight");
             aryTextures[MENU_BAKE_LIGHT] = mainMenuManager.Load<Texture2D>(@"Textures\MenuBakeLight");
             aryTextures[MENU_SCALE] = mainMenuManager.Load<Texture2D>(@"Textures\MenuScale");
@@ -79,8 +79,8 @@ namespace Natur
             aryTextures[MENU_STOP] = mainMenuManager.Load<Texture2D>(@"Textures\MenuStop");
 
             // Initialize rendertargets
-            aryRenderTargets[0] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
-            aryRenderTargets[1] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
+            aryRenderTargets[RENDER_ACTIVE_TEX] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
+            aryRenderTargets[RENDER_CREATE_STRUCTURE] = new RenderTarget2D(GraphicsDevice, 1024, 1024, false, SurfaceFormat.Color, DepthFormat.None);
 
             #region Initialize Menu Rectangles
 
@@ -103,81 +103,81 @@ namespace Natur
                 Alignment.NONE, Alignment.NONE );
 
             // Background image
-            hudMapManager[ "System" ].CreateImageField( "Background", aryEffects[ 0 ], aryTextures[ 1 ],
+            hudMapManager[ "System" ].CreateImageField( "Background", aryEffects[ EFFECT_BASIC ], aryTextures[ MENU_DARK_GRAY ],
                 hudMapManager[ "System" ].WndRect.Width, hudMapManager[ "System" ].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false );
-            hudMapManager["System"].CreateImageField("ToggleVCT", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+            hudMapManager["System"].CreateImageField("ToggleVCT", aryEffects[EFFECT_BASIC], aryTextures[MENU_WND_ARROW_DOWN],
                 microRectangle.Width, (int)( 0.25f * microRectangle.Height ), Color.White, Alignment.LEFT, Alignment.RIGHT, true);
 
             hudMapManager.CreateWindow( "Main", (int)( 0.15f * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
                 10, Alignment.LEFT, Alignment.CENTER );
 
             // Background image
-            hudMapManager["Main"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+            hudMapManager["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_MEDIUM_BLUE],
                 hudMapManager["Main"].WndRect.Width, hudMapManager["Main"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // File title
-            hudMapManager[ "Main" ].CreateTextField( "Title", aryEffects[ 0 ], aryFonts[ 1 ],
+            hudMapManager[ "Main" ].CreateTextField( "Title", aryEffects[ EFFECT_BASIC ], aryFonts[ FONTS_SMALL ],
                 "File", Color.White, Alignment.CENTER, Alignment.NONE, false );
             hudMapManager[ "Main" ].ModifyField( "Title", new Vector2(hudMapManager["Main"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1 ));
             hudMapManager["Main"].LineBorder = 10;
             hudMapManager["Main"].EnableLineTrack = true;
             // Load
-            hudMapManager["Main"].CreateCustomField("Load", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("Load", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "Load", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "Load", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             // Save
-            hudMapManager["Main"].CreateCustomField("Save", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("Save", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(0.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "Save", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "Save", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             hudMapManager["Main"].NewLine();
             // Export
-            hudMapManager["Main"].CreateCustomField("Export", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("Export", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "Export", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "Export", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             // About
-            hudMapManager["Main"].CreateCustomField("About", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("About", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "About", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "About", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             hudMapManager["Main"].NewLine();
             // Exit
-            hudMapManager["Main"].CreateCustomField("Exit", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("Exit", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "Exit", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "Exit", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             // Help
-            hudMapManager["Main"].CreateCustomField("Help", aryEffects[0], aryTextures[1],
+            hudMapManager["Main"].CreateCustomField("Help", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 (int)(.5f * miniRectangle.Width), (int)(.75f * miniRectangle.Height), Color.White,
-                aryFonts[1], "Help", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
+                aryFonts[FONTS_SMALL], "Help", Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
 
             hudMapManager.CreateWindow("Sectors", (int)(0.15f * hudMapManager.Rect.Width), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
                 15, Alignment.BEFORE_CENTER, Alignment.CENTER);
 
             // Background image
-            hudMapManager["Sectors"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+            hudMapManager["Sectors"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_MEDIUM_BLUE],
                 hudMapManager["Sectors"].WndRect.Width, hudMapManager["Sectors"].WndRect.Height, 
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Sectors title
-            hudMapManager["Sectors"].CreateTextField( "Title", aryEffects[0], aryFonts[1], "Sectors",
+            hudMapManager["Sectors"].CreateTextField( "Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Sectors",
                 Color.White, Alignment.CENTER, Alignment.NONE, false);
             hudMapManager["Sectors"].ModifyField("Title", new Vector2(hudMapManager["Sectors"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
             // New sector
-            hudMapManager["Sectors"].CreateCustomField("NewSector", aryEffects[0], aryTextures[1], Color.White, 2,
-                aryFonts[1], "New Sector", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Sectors"].CreateCustomField("NewSector", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 2,
+                aryFonts[FONTS_SMALL], "New Sector", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
             // Is visible
-            hudMapManager["Sectors"].CreateCustomField("IsVisible", aryEffects[0], aryTextures[1], Color.White, 2,
-                aryFonts[1], "Is Visible", Color.White, Alignment.RIGHT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Sectors"].CreateCustomField("IsVisible", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 2,
+                aryFonts[FONTS_SMALL], "Is Visible", Color.White, Alignment.RIGHT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
             // Vertices
-            hudMapManager["Sectors"].CreateTextField("VerticesTitle", aryEffects[0], aryFonts[1], "Vertex Buffer Size: ",
+            hudMapManager["Sectors"].CreateTextField("VerticesTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Vertex Buffer Size: ",
                 Color.White, Alignment.LEFT, Alignment.CENTER, false);
-            hudMapManager["Sectors"].CreateTextField("Vertices", aryEffects[0], aryFonts[1], "0 MB",
+            hudMapManager["Sectors"].CreateTextField("Vertices", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "0 MB",
                 Color.White, Alignment.RIGHT, Alignment.CENTER, false);
             // Current sector
-            hudMapManager["Sectors"].CreateImageField("Previous", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+            hudMapManager["Sectors"].CreateImageField("Previous", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT],
                 (int)(0.5f * microRectangle.Width), (int)(0.5f * microRectangle.Height),
                 Color.White, Alignment.LEFT, Alignment.RIGHT, true);
-            hudMapManager["Sectors"].CreateTextField("Current", aryEffects[0], aryFonts[1], "0",
+            hudMapManager["Sectors"].CreateTextField("Current", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "0",
                 Color.White, Alignment.CENTER, Alignment.RIGHT, false);
-            hudMapManager["Sectors"].CreateImageField("Next", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+            hudMapManager["Sectors"].CreateImageField("Next", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT],
                 hudMapManager["Sectors"]["Previous"].DrawRect.Width, hudMapManager["Sectors"]["Previous"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
 
@@ -185,36 +185,36 @@ namespace Natur
                 5, Alignment.CENTER, Alignment.CENTER );
 
             // Background image
-            hudMapManager["Simulation"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+            hudMapManager["Simulation"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_MEDIUM_BLUE],
                 hudMapManager["Simulation"].WndRect.Width, hudMapManager["Simulation"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Simulation title
-            hudMapManager["Simulation"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Simulation",
+            hudMapManager["Simulation"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Simulation",
                 Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false);
             hudMapManager["Simulation"].ModifyField("Title", new Vector2(hudMapManager["Simulation"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
             // Start
-            hudMapManager["Simulation"].CreateCustomField("Start", aryEffects[0], aryTextures[1], Color.White, 2,
-                aryFonts[1], "Start", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
+            hudMapManager["Simulation"].CreateCustomField("Start", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 2,
+                aryFonts[FONTS_SMALL], "Start", Color.White, Alignment.LEFT, Alignment.LEFT, Alignment.CENTER, Alignment.CENTER, true);
             // Bottom message
-            hudMapManager["Simulation"].CreateTextField("StatusTitle", aryEffects[0], aryFonts[1], "Status: ",
+            hudMapManager["Simulation"].CreateTextField("StatusTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Status: ",
                 Color.White, Alignment.LEFT, Alignment.RIGHT, false);
-            hudMapManager["Simulation"].CreateTextField("Status", aryEffects[0], aryFonts[1], "Normal",
+            hudMapManager["Simulation"].CreateTextField("Status", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Normal",
                 Color.White, Alignment.AFTER_LEFT, Alignment.RIGHT, false);
             // GC
-            hudMapManager["Simulation"].CreateTextField("GCTitle", aryEffects[0], aryFonts[1], "GC: ",
+            hudMapManager["Simulation"].CreateTextField("GCTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "GC: ",
                 Color.White, Alignment.CENTER, Alignment.RIGHT, false);
-            hudMapManager["Simulation"].CreateTextField("GC", aryEffects[0], aryFonts[1], " ",
+            hudMapManager["Simulation"].CreateTextField("GC", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], " ",
                 Color.White, Alignment.AFTER_CENTER, Alignment.RIGHT, false);
 
             hudMapManager.CreateWindow("ObjectInfo", (int)( 0.25f * hudMapManager.Rect.Width ), hudMapManager.Rect.Height - 2 * hudMapManager.Border, 
                 5, Alignment.RIGHT, Alignment.CENTER );
 
             // Background image
-            hudMapManager["ObjectInfo"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+            hudMapManager["ObjectInfo"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_MEDIUM_BLUE],
                 hudMapManager["ObjectInfo"].WndRect.Width, hudMapManager["ObjectInfo"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Properties title
-            hudMapManager["ObjectInfo"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Properties",
+            hudMapManager["ObjectInfo"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Properties",
                 Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false );
             hudMapManager["ObjectInfo"].ModifyField("Title", new Vector2(hudMapManager["ObjectInfo"]["Title"].DrawRect.X, hudMapManager.Rect.Y + 1));
 
@@ -226,7 +226,7 @@ namespace Natur
                 20, Alignment.LEFT, Alignment.NONE );
             hudMapManager["Guide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["Guide"].IsVisible = false;
-            hudMapManager["Guide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_GUIDE],
+            hudMapManager["Guide"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_GUIDE],
                 hudMapManager["Guide"].WndRect.Width, hudMapManager["Guide"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -238,7 +238,7 @@ namespace Natur
                 20, Alignment.LEFT, Alignment.NONE );
             hudMapManager["About"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["About"].IsVisible = false;
-            hudMapManager["About"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_ABOUT],
+            hudMapManager["About"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_ABOUT],
                 hudMapManager["About"].WndRect.Width, hudMapManager["About"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -250,7 +250,7 @@ namespace Natur
                 20, Alignment.RIGHT, Alignment.NONE );
             hudMapManager["QuickGuide"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["QuickGuide"].IsVisible = false;
-            hudMapManager["QuickGuide"].CreateImageField("Background", aryEffects[0], aryTextures[MENU_QUICK_GUIDE],
+            hudMapManager["QuickGuide"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_QUICK_GUIDE],
                 hudMapManager["QuickGuide"].WndRect.Width, hudMapManager["QuickGuide"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -262,16 +262,16 @@ namespace Natur
                 20, Alignment.CENTER, Alignment.NONE );
             hudMapManager["Message"].WndRect.Y = safeArea.Y + 2 * hudMapManager.Rect.Height;
             hudMapManager["Message"].IsVisible = false;
-            hudMapManager["Message"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudMapManager["Message"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudMapManager["Message"].WndRect.Width, hudMapManager["Message"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
-            hudMapManager[ "Message" ].CreateTextField( "Text", aryEffects[ 0 ], aryFonts[ 2 ], " ",
+            hudMapManager[ "Message" ].CreateTextField( "Text", aryEffects[ EFFECT_BASIC ], aryFonts[ FONTS_MEDIUM ], " ",
                 Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false );
-            hudMapManager["Message"].CreateCustomField("Ok", aryEffects[0], aryTextures[2], Color.White, 
-                5, aryFonts[2], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
+            hudMapManager["Message"].CreateCustomField("Ok", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY], Color.White, 
+                5, aryFonts[FONTS_MEDIUM], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
-            hudMapManager["Message"].CreateCustomField("Cancel", aryEffects[0], aryTextures[2], Color.White, 
-                5, aryFonts[2], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
+            hudMapManager["Message"].CreateCustomField("Cancel", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY], Color.White, 
+                5, aryFonts[FONTS_MEDIUM], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
 
             #endregion
@@ -283,16 +283,16 @@ namespace Natur
             hudMapManager["File"].WndRect.Y = safeArea.Y + hudMapManager.Rect.Height;
             hudMapManager["File"].IsVisible = false;
             hudMapManager["File"].LineBorder = 5;
-            hudMapManager["File"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudMapManager["File"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudMapManager["File"].WndRect.Width, hudMapManager["File"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false);
-            hudMapManager["File"].CreateTextField("Title", aryEffects[0], aryFonts[2], " ",
+            hudMapManager["File"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_MEDIUM], " ",
                 Color.White, Alignment.CENTER, Alignment.BEFORE_LEFT, false);
-            hudMapManager["File"].CreateCustomField("Ok", aryEffects[0], aryTextures[2], Color.White,
-                5, aryFonts[2], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
+            hudMapManager["File"].CreateCustomField("Ok", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY], Color.White,
+                5, aryFonts[FONTS_MEDIUM], "  Ok  ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
-            hudMapManager["File"].CreateCustomField("Cancel", aryEffects[0], aryTextures[2], Color.White,
-                5, aryFonts[2], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
+            hudMapManager["File"].CreateCustomField("Cancel", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY], Color.White,
+                5, aryFonts[FONTS_MEDIUM], "Cancel", Color.Black, Alignment.RIGHT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
 
             #endregion
@@ -310,46 +310,46 @@ namespace Natur
             hudView.CreateWindow("Main", hudView.Rect.Width, hudView.Rect.Height,
                 10, Alignment.CENTER, Alignment.CENTER);
             // Background image
-            hudView["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudView["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudView.Rect.Width, hudView.Rect.Height, Color.White,
                 Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudView["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Viewing",
+            hudView["Main"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Viewing",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             hudView["Main"].EnableLineTrack = true;
             hudView["Main"].LineBorder = 10;
             hudView["Main"].NewLine(10);
             // Layers
-            hudView["Main"].CreateImageField(MapManager.LayerType.Construction.ToString(), aryEffects[0], aryTextures[MENU_LAYER_CONSTRUCTION],
+            hudView["Main"].CreateImageField(MapManager.LayerType.Construction.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_LAYER_CONSTRUCTION],
                 (int)(0.55f * microRectangle.Width), (int)(0.55f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField(MapManager.LayerType.Bound.ToString(), aryEffects[0], aryTextures[MENU_LAYER_BOUND],
+            hudView["Main"].CreateImageField(MapManager.LayerType.Bound.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_LAYER_BOUND],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField(MapManager.LayerType.Light.ToString(), aryEffects[0], aryTextures[MENU_LAYER_LIGHT],
+            hudView["Main"].CreateImageField(MapManager.LayerType.Light.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_LAYER_LIGHT],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField(MapManager.LayerType.Location.ToString(), aryEffects[0], aryTextures[MENU_LAYER_LOCATION],
+            hudView["Main"].CreateImageField(MapManager.LayerType.Location.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_LAYER_LOCATION],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
             hudView["Main"].NewLine();
             // Visibility toggles
-            hudView["Main"].CreateImageField("VisibleConstruction", aryEffects[0], aryTextures[MENU_EYE],
+            hudView["Main"].CreateImageField("VisibleConstruction", aryEffects[EFFECT_BASIC], aryTextures[MENU_EYE],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField("VisibleBound", aryEffects[0], aryTextures[MENU_EYE],
+            hudView["Main"].CreateImageField("VisibleBound", aryEffects[EFFECT_BASIC], aryTextures[MENU_EYE],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField("VisibleLight", aryEffects[0], aryTextures[MENU_EYE],
+            hudView["Main"].CreateImageField("VisibleLight", aryEffects[EFFECT_BASIC], aryTextures[MENU_EYE],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, (int)(0.2f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudView["Main"].CreateImageField("VisibleLocation", aryEffects[0], aryTextures[MENU_EYE],
+            hudView["Main"].CreateImageField("VisibleLocation", aryEffects[EFFECT_BASIC], aryTextures[MENU_EYE],
                 hudView["Main"][MapManager.LayerType.Construction.ToString()].DrawRect.Width, hudView["Main"]["VisibleConstruction"].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
             // Window toggles
             hudView.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
                 2, Alignment.LEFT, Alignment.LEFT);
-            hudView["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_EYE],
+            hudView["System"].CreateImageField("ToggleWindow", aryEffects[EFFECT_BASIC], aryTextures[MENU_EYE],
                 hudView["System"].WndRect.Width, hudView["System"].WndRect.Height,
                 Color.White, Alignment.LEFT, Alignment.LEFT, true);
 
@@ -364,66 +364,66 @@ namespace Natur
             hudConstruction.CreateWindow("Main", hudConstruction.Rect.Width, hudConstruction.Rect.Height,
                 10, Alignment.CENTER, Alignment.CENTER);
             // Background image
-            hudConstruction["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudConstruction["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudConstruction.Rect.Width, hudConstruction.Rect.Height, Color.White,
                 Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudConstruction["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Construction",
+            hudConstruction["Main"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Construction",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             hudConstruction["Main"].EnableLineTrack = true;
             hudConstruction["Main"].LineBorder = 10;
             hudConstruction["Main"].NewLine(10);
             // Tools
-            hudConstruction["Main"].CreateImageField("Paint", aryEffects[0], aryTextures[MENU_PAINT],
+            hudConstruction["Main"].CreateImageField("Paint", aryEffects[EFFECT_BASIC], aryTextures[MENU_PAINT],
                 (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("Pin", aryEffects[0], aryTextures[MENU_PIN],
+            hudConstruction["Main"].CreateImageField("Pin", aryEffects[EFFECT_BASIC], aryTextures[MENU_PIN],
                 hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("Unpin", aryEffects[0], aryTextures[MENU_UNPIN],
+            hudConstruction["Main"].CreateImageField("Unpin", aryEffects[EFFECT_BASIC], aryTextures[MENU_UNPIN],
                 hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("VertexSnap", aryEffects[0], aryTextures[MENU_VERTEX_SNAP],
+            hudConstruction["Main"].CreateImageField("VertexSnap", aryEffects[EFFECT_BASIC], aryTextures[MENU_VERTEX_SNAP],
                 hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("Link", aryEffects[0], aryTextures[MENU_LINK_RELAY],
+            hudConstruction["Main"].CreateImageField("Link", aryEffects[EFFECT_BASIC], aryTextures[MENU_LINK_RELAY],
                 hudConstruction["Main"]["Paint"].DrawRect.Width, hudConstruction["Main"]["Paint"].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
             hudConstruction["Main"].NewLine();
             // Bounds
-            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Box.ToString(), aryEffects[0], aryTextures[MENU_BOUND_BOX],
+            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Box.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_BOUND_BOX],
                 (int)(.75f * microRectangle.Width), (int)(.75f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Sphere.ToString(), aryEffects[0], aryTextures[MENU_BOUND_SPHERE],
+            hudConstruction["Main"].CreateImageField(MapManager.BoundType.Sphere.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_BOUND_SPHERE],
                 hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Width, hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("AddBound", aryEffects[0], aryTextures[MENU_ADD_BOUND],
+            hudConstruction["Main"].CreateImageField("AddBound", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_BOUND],
                 hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Width, hudConstruction["Main"][MapManager.BoundType.Box.ToString()].DrawRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, true);
             hudConstruction["Main"].NewLine();
             // Locations
-            hudConstruction["Main"].CreateImageField("AddLocation", aryEffects[0], aryTextures[MENU_ADD_LOCATION],
+            hudConstruction["Main"].CreateImageField("AddLocation", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_LOCATION],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("AddSpawn", aryEffects[0], aryTextures[MENU_ADD_SPAWN],
+            hudConstruction["Main"].CreateImageField("AddSpawn", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_SPAWN],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("AddRelay", aryEffects[0], aryTextures[MENU_ADD_RELAY],
+            hudConstruction["Main"].CreateImageField("AddRelay", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_RELAY],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudConstruction["Main"].NewLine();
             // Structures
-            hudConstruction["Main"].CreateImageField("AddStructure", aryEffects[0], aryTextures[8],
+            hudConstruction["Main"].CreateImageField("AddStructure", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_STRUCTURE],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("AddInteractive", aryEffects[0], aryTextures[MENU_ADD_INTERACTIVE],
+            hudConstruction["Main"].CreateImageField("AddInteractive", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_INTERACTIVE],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudConstruction["Main"].NewLine();
             // Lights
-            hudConstruction["Main"].CreateImageField("AddLight", aryEffects[0], aryTextures[9],
+            hudConstruction["Main"].CreateImageField("AddLight", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_LIGHT],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudConstruction["Main"].CreateImageField("BakeLight", aryEffects[0], aryTextures[MENU_BAKE_LIGHT],
+            hudConstruction["Main"].CreateImageField("BakeLight", aryEffects[EFFECT_BASIC], aryTextures[MENU_BAKE_LIGHT],
                 microRectangle.Width, microRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             // Window toggles
             hudConstruction.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
                 2, Alignment.LEFT, Alignment.LEFT);
-            hudConstruction["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_LAYER_CONSTRUCTION],
+            hudConstruction["System"].CreateImageField("ToggleWindow", aryEffects[EFFECT_BASIC], aryTextures[MENU_LAYER_CONSTRUCTION],
                 hudConstruction["System"].WndRect.Width, hudConstruction["System"].WndRect.Height,
                 Color.White, Alignment.LEFT, Alignment.LEFT, true);
 
@@ -438,31 +438,31 @@ namespace Natur
             hudTexture.CreateWindow("Main", hudTexture.Rect.Width, hudTexture.Rect.Height,
                 30, Alignment.CENTER, Alignment.CENTER);
             // Background image
-            hudTexture["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudTexture["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudTexture["Main"].WndRect.Width, hudTexture["Main"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudTexture["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Textures",
+            hudTexture["Main"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Textures",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             // Active texture
-            hudTexture["Main"].CreateImageField("ActiveTex", aryEffects[0], aryRenderTargets[0],
+            hudTexture["Main"].CreateImageField("ActiveTex", aryEffects[EFFECT_BASIC], aryRenderTargets[RENDER_ACTIVE_TEX],
                 (int)(hudTexture["Main"].WndRect.Width * 0.55f), (int)(hudTexture["Main"].WndRect.Height * 0.35f),
                 Color.White, Alignment.CENTER, Alignment.LEFT, true);
             hudTexture["Main"].Border = 10;
             // Palette
-            hudTexture["Main"].CreateImageField("TexPreview", aryEffects[1], aryTextures[MENU_PALETTE_1],
+            hudTexture["Main"].CreateImageField("TexPreview", aryEffects[EFFECT_TEX_HIGHLIGHT], aryTextures[MENU_PALETTE_1],
                 (int)(hudTexture["Main"].WndRect.Width * 0.7f), (int)(hudTexture["Main"].WndRect.Height * 0.4f),
                 Color.White, Alignment.CENTER, Alignment.RIGHT, true);
-            hudTexture["Main"].CreateImageField("PreviousPalette", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+            hudTexture["Main"].CreateImageField("PreviousPalette", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT],
                 (int)(0.25f * microRectangle.Width), (int)(0.25f * microRectangle.Height),
                 Color.White, Alignment.LEFT, Alignment.RIGHT, true);
-            hudTexture["Main"].CreateImageField("NextPalette", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+            hudTexture["Main"].CreateImageField("NextPalette", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT],
                 hudTexture["Main"]["PreviousPalette"].DrawRect.Width, hudTexture["Main"]["PreviousPalette"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
             // Window toggles
             hudTexture.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
                 2, Alignment.LEFT, Alignment.LEFT);
-            hudTexture["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_PALETTE_1],
+            hudTexture["System"].CreateImageField("ToggleWindow", aryEffects[EFFECT_BASIC], aryTextures[MENU_PALETTE_1],
                 hudTexture["System"].WndRect.Width, hudTexture["System"].WndRect.Height,
                 Color.White, Alignment.LEFT, Alignment.LEFT, true);
 
@@ -486,7 +486,7 @@ namespace Natur
 
             #region Background
 
-            hudAnimation["AnimationControl"].CreateImageField("Background", aryEffects[0], aryTextures[0],
+            hudAnimation["AnimationControl"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_PURPLE],
                 hudAnimation["AnimationControl"].WndRect.Width, hudAnimation["AnimationControl"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false );
 
@@ -497,37 +497,37 @@ namespace Natur
             hudAnimation["AnimationControl"].LineBorder = 8;
 
             // Animations
-            hudAnimation["AnimationControl"].CreateCustomField( "NewAnimation", aryEffects[ 0 ], aryTextures[ 1 ],
-                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ 1 ], "New Animation",
+            hudAnimation["AnimationControl"].CreateCustomField( "NewAnimation", aryEffects[ EFFECT_BASIC ], aryTextures[ MENU_DARK_GRAY ],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ FONTS_SMALL ], "New Animation",
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
-            hudAnimation["AnimationControl"].CreateImageField("DeleteAnimation", aryEffects[0], aryTextures[MENU_DELETE],
+            hudAnimation["AnimationControl"].CreateImageField("DeleteAnimation", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
                 (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             // Frames
-            hudAnimation["AnimationControl"].CreateCustomField( "NewFrame", aryEffects[ 0 ], aryTextures[ 1 ],
-                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ 1 ], "New Frame", 
+            hudAnimation["AnimationControl"].CreateCustomField( "NewFrame", aryEffects[ EFFECT_BASIC ], aryTextures[ MENU_DARK_GRAY ],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ FONTS_SMALL ], "New Frame", 
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
-            hudAnimation["AnimationControl"].CreateImageField("DeleteFrame", aryEffects[0], aryTextures[MENU_DELETE],
+            hudAnimation["AnimationControl"].CreateImageField("DeleteFrame", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
                 (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             // Structures
-            hudAnimation["AnimationControl"].CreateCustomField("LinkStructure", aryEffects[0], aryTextures[1],
-                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[1], "Link Object",
+            hudAnimation["AnimationControl"].CreateCustomField("LinkStructure", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[FONTS_SMALL], "Link Object",
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
-            hudAnimation["AnimationControl"].CreateImageField("UnlinkStructure", aryEffects[0], aryTextures[MENU_DELETE],
+            hudAnimation["AnimationControl"].CreateImageField("UnlinkStructure", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
                 (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             #endregion
             #region State
 
-            hudAnimation["AnimationControl"].CreateCustomField("ApplyState", aryEffects[0], aryTextures[1],
-                (int)(.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[1], "Apply\nState",
+            hudAnimation["AnimationControl"].CreateCustomField("ApplyState", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
+                (int)(.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[FONTS_SMALL], "Apply\nState",
                 Color.White, Alignment.LEFT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
-            hudAnimation["AnimationControl"].CreateCustomField("AutoState", aryEffects[0], aryTextures[1],
-                (int)(0.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[1], " Auto\nState",
+            hudAnimation["AnimationControl"].CreateCustomField("AutoState", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
+                (int)(0.5f * miniRectangle.Width), (int)(1.8f * miniRectangle.Height), Color.White, aryFonts[FONTS_SMALL], " Auto\nState",
                 Color.White, Alignment.AFTER_LEFT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
             hudAnimation["AnimationControl"].NewLine();
 
@@ -535,12 +535,12 @@ namespace Natur
             #region Playback
 
             // Play
-            hudAnimation["AnimationControl"].CreateImageField("Play", aryEffects[0], aryTextures[MENU_PLAY],
+            hudAnimation["AnimationControl"].CreateImageField("Play", aryEffects[EFFECT_BASIC], aryTextures[MENU_PLAY],
                 (int)(0.4f * miniRectangle.Width), (int)(1.5f * miniRectangle.Height), Color.White, Alignment.NONE, Alignment.NONE, true);
-            hudAnimation["AnimationControl"].CreateImageField("Pause", aryEffects[0], aryTextures[MENU_PAUSE],
+            hudAnimation["AnimationControl"].CreateImageField("Pause", aryEffects[EFFECT_BASIC], aryTextures[MENU_PAUSE],
                 hudAnimation["AnimationControl"]["Play"].DrawRect.Width, hudAnimation["AnimationControl"]["Play"].DrawRect.Height, Color.White,
                 Alignment.NONE, Alignment.NONE, true);
-            hudAnimation["AnimationControl"].CreateImageField("Stop", aryEffects[0], aryTextures[MENU_STOP],
+            hudAnimation["AnimationControl"].CreateImageField("Stop", aryEffects[EFFECT_BASIC], aryTextures[MENU_STOP],
                 hudAnimation["AnimationControl"]["Play"].DrawRect.Width, hudAnimation["AnimationControl"]["Play"].DrawRect.Height, Color.White,
                 Alignment.NONE, Alignment.NONE, true);
 
@@ -560,7 +560,7 @@ namespace Natur
 
             hudAnimation["AnimationSelect"].WndRect.Y = hudAnimation["AnimationControl"].WndRect.Y +
                 hudAnimation["AnimationControl"].WndRect.Height;
-            hudAnimation["AnimationSelect"].CreateImageField("Background", aryEffects[0], aryTextures[3],
+            hudAnimation["AnimationSelect"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_MEDIUM_BLUE],
                 hudAnimation["AnimationSelect"].WndRect.Width,
                 hudAnimation["AnimationSelect"].WndRect.Height, Color.White, Alignment.CENTER, Alignment.CENTER, false );
 
@@ -580,7 +580,7 @@ namespace Natur
             #region Background
 
             hudAnimation["StateSelect"].WndRect.Y = hudAnimation["AnimationSelect"].WndRect.Y + hudAnimation["AnimationSelect"].WndRect.Height;
-            hudAnimation["StateSelect"].CreateImageField("Background", aryEffects[0], aryTextures[5], 
+            hudAnimation["StateSelect"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION], 
                 hudAnimation["StateSelect"].WndRect.Width, hudAnimation["StateSelect"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -597,9 +597,9 @@ namespace Natur
             #region Background
 
             hudAnimation["FrameSelect"].WndRect.Y = hudAnimation["StateSelect"].WndRect.Y + hudAnimation["StateSelect"].WndRect.Height;
-            hudAnimation["FrameSelect"].CreateImageField("Background", aryEffects[0], aryTextures[5],
+            hudAnimation["FrameSelect"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION],
                 hudAnimation["FrameSelect"].WndRect.Width, hudAnimation["FrameSelect"].WndRect.Height, Color.White, Alignment.NONE, Alignment.NONE, false );
-            hudAnimation["FrameSelect"].CreateImageField("Ticker", aryEffects[0], aryTextures[4], (int)( .1f * microRectangle.Width ),
+            hudAnimation["FrameSelect"].CreateImageField("Ticker", aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY], (int)( .1f * microRectangle.Width ),
                 hudAnimation["FrameSelect"].WndRect.Height, Color.White, Alignment.NONE, Alignment.NONE, false );
 
             #endregion
@@ -615,15 +615,15 @@ namespace Natur
             #region Background
 
             hudAnimation["TimeControl"].WndRect.Y = hudAnimation["FrameSelect"].WndRect.Y + hudAnimation["FrameSelect"].WndRect.Height;
-            hudAnimation["TimeControl"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudAnimation["TimeControl"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudAnimation["TimeControl"].WndRect.Width, hudAnimation["TimeControl"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false );
-            hudAnimation["TimeControl"].CreateImageField("LessenTime", aryEffects[0], aryTextures[MENU_MINUS],
+            hudAnimation["TimeControl"].CreateImageField("LessenTime", aryEffects[EFFECT_BASIC], aryTextures[MENU_MINUS],
                 (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height), Color.White, 
                 Alignment.LEFT, Alignment.RIGHT, true);
-            hudAnimation["TimeControl"].CreateTextField("Length", aryEffects[0], aryFonts[1], " ",
+            hudAnimation["TimeControl"].CreateTextField("Length", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], " ",
                 Color.White, Alignment.CENTER, Alignment.RIGHT, false);
-            hudAnimation["TimeControl"].CreateImageField("IncreaseTime", aryEffects[0], aryTextures[MENU_PLUS],
+            hudAnimation["TimeControl"].CreateImageField("IncreaseTime", aryEffects[EFFECT_BASIC], aryTextures[MENU_PLUS],
                 hudAnimation["TimeControl"]["LessenTime"].DrawRect.Width, hudAnimation["TimeControl"]["LessenTime"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
             hudAnimation["TimeControl"].Border = 0;
@@ -635,7 +635,7 @@ namespace Natur
             #endregion
             #region Buttons
 
-            hudMapManager["System"].CreateImageField("ToggleAnimations", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+            hudMapManager["System"].CreateImageField("ToggleAnimations", aryEffects[EFFECT_BASIC], aryTextures[MENU_WND_ARROW_DOWN],
                 microRectangle.Width, (int)(0.25f * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
             hudMapManager["System"].ModifyField("ToggleAnimations", new Vector2(hudAnimation.Rect.X, hudMapManager["System"]["ToggleAnimations"].DrawRect.Y));
 
@@ -655,29 +655,29 @@ namespace Natur
             hudTransform.CreateWindow("Main", hudTransform.Rect.Width, hudTransform.Rect.Height,
                 30, Alignment.CENTER, Alignment.CENTER);
             // Background image
-            hudTransform["Main"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudTransform["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudTransform.Rect.Width, hudTransform.Rect.Height, Color.White,
                 Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudTransform["Main"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Transformations",
+            hudTransform["Main"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Transformations",
                 Color.White, Alignment.RIGHT, Alignment.BEFORE_LEFT, false);
             // Navigation arrows
-            hudTransform["Main"].CreateImageField("IncreaseHeight", aryEffects[0], aryTextures[MENU_ARROW_UP],
+            hudTransform["Main"].CreateImageField("IncreaseHeight", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_UP],
                 microRectangle.Width, (int)(.8f * microRectangle.Height), Color.White,
                 Alignment.CENTER, Alignment.LEFT, true);
-            hudTransform["Main"].CreateImageField("DecreaseHeight", aryEffects[0], aryTextures[MENU_ARROW_DOWN],
+            hudTransform["Main"].CreateImageField("DecreaseHeight", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_DOWN],
                 hudTransform["Main"]["IncreaseHeight"].DrawRect.Width, hudTransform["Main"]["IncreaseHeight"].DrawRect.Height,
                 Color.White, Alignment.CENTER, Alignment.RIGHT, true);
-            hudTransform["Main"].CreateImageField("DecreaseWidth", aryEffects[0], aryTextures[MENU_ARROW_LEFT],
+            hudTransform["Main"].CreateImageField("DecreaseWidth", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT],
                 (int)(.8f * microRectangle.Width), microRectangle.Height,
                 Color.White, Alignment.LEFT, Alignment.CENTER, true);
-            hudTransform["Main"].CreateImageField("IncreaseWidth", aryEffects[0], aryTextures[MENU_ARROW_RIGHT],
+            hudTransform["Main"].CreateImageField("IncreaseWidth", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT],
                 hudTransform["Main"]["DecreaseWidth"].DrawRect.Width, hudTransform["Main"]["DecreaseWidth"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.CENTER, true);
             // Window toggles
             hudTransform.CreateWindow("System", (int)(.4f * microRectangle.Width), (int)(.4f * microRectangle.Height),
                 2, Alignment.RIGHT, Alignment.RIGHT);
-            hudTransform["System"].CreateImageField("ToggleWindow", aryEffects[0], aryTextures[MENU_SCALE],
+            hudTransform["System"].CreateImageField("ToggleWindow", aryEffects[EFFECT_BASIC], aryTextures[MENU_SCALE],
                 hudTransform["System"].WndRect.Width, hudTransform["System"].WndRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
 
@@ -696,7 +696,7 @@ namespace Natur
 
             hudCreateStructure.CreateWindow("Preview", hudCreateStructure.Rect.Width,
                 hudCreateStructure.Rect.Height, 0, Alignment.CENTER, Alignment.CENTER);
-            hudCreateStructure["Preview"].CreateImageField("Background", aryEffects[0], aryRenderTargets[1],
+            hudCreateStructure["Preview"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryRenderTargets[RENDER_CREATE_STRUCTURE],
                 hudCreateStructure["Preview"].WndRect.Width, hudCreateStructure["Preview"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
 
@@ -709,38 +709,38 @@ namespace Natur
             hudCreateStructure.CreateWindow("BaseType", (int)(.35f * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.15f),
                 10, Alignment.LEFT, Alignment.LEFT);
             // Background
-            hudCreateStructure["BaseType"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudCreateStructure["BaseType"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudCreateStructure["BaseType"].WndRect.Width, hudCreateStructure["BaseType"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudCreateStructure["BaseType"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Select Base",
+            hudCreateStructure["BaseType"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Select Base",
                 Color.White, Alignment.CENTER, Alignment.LEFT, false);
             // Select box.
             hudCreateStructure["BaseType"].EnableLineTrack = true;
             hudCreateStructure["BaseType"].LineBorder = 10;
             hudCreateStructure["BaseType"].NewLine( hudCreateStructure["BaseType"]["Title"].DrawRect.Height );
             // Plane
-            hudCreateStructure["BaseType"].CreateImageField("Plane", aryEffects[0], aryTextures[MENU_BASE_WALL],
+            hudCreateStructure["BaseType"].CreateImageField("Plane", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_WALL],
                 (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
             // Wall
-            hudCreateStructure["BaseType"].CreateImageField("Wall", aryEffects[0], aryTextures[MENU_BASE_WALL],
+            hudCreateStructure["BaseType"].CreateImageField("Wall", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_WALL],
                 (int)(.5f * microRectangle.Width), (int)(.5f * microRectangle.Height),
                 Color.White, Alignment.NONE, Alignment.NONE, true);
             // Cylinder
-            hudCreateStructure["BaseType"].CreateImageField("Cylinder", aryEffects[0], aryTextures[MENU_BASE_CYLINDER],
+            hudCreateStructure["BaseType"].CreateImageField("Cylinder", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_CYLINDER],
                 hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
             // Cube
-            hudCreateStructure["BaseType"].CreateImageField("Cube", aryEffects[0], aryTextures[MENU_BASE_BOX],
+            hudCreateStructure["BaseType"].CreateImageField("Cube", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_BOX],
                 hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
             // Sphere
-            hudCreateStructure["BaseType"].CreateImageField("Sphere", aryEffects[0], aryTextures[MENU_BASE_SPHERE],
+            hudCreateStructure["BaseType"].CreateImageField("Sphere", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_SPHERE],
                 hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
             // Cone
-            hudCreateStructure["BaseType"].CreateImageField("Cone", aryEffects[0], aryTextures[MENU_BASE_CONE],
+            hudCreateStructure["BaseType"].CreateImageField("Cone", aryEffects[EFFECT_BASIC], aryTextures[MENU_BASE_CONE],
                 hudCreateStructure["BaseType"]["Wall"].DrawRect.Width, hudCreateStructure["BaseType"]["Wall"].DrawRect.Height,
                 Color.Gray, Alignment.NONE, Alignment.NONE, true);
             
@@ -751,23 +751,23 @@ namespace Natur
             hudCreateStructure.CreateWindow("Axis", (int)(0.25f * hudCreateStructure.Rect.Width), (int)(hudCreateStructure.Rect.Height * 0.1f), 5, 
                 Alignment.RIGHT, Alignment.LEFT );
             // Background
-            hudCreateStructure["Axis"].CreateImageField("Axis", aryEffects[0], aryTextures[1],
+            hudCreateStructure["Axis"].CreateImageField("Axis", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudCreateStructure["Axis"].WndRect.Width, hudCreateStructure["Axis"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudCreateStructure["Axis"].CreateTextField("Title", aryEffects[0], aryFonts[1], "Select Affected Axis",
+            hudCreateStructure["Axis"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Select Affected Axis",
                 Color.White, Alignment.CENTER, Alignment.LEFT, false);
             // X Select
-            hudCreateStructure["Axis"].CreateCustomField("X", aryEffects[0], aryTextures[2],
-                Color.White, 2, aryFonts[1], " X ", Color.Black, Alignment.BEFORE_CENTER, Alignment.BEFORE_RIGHT,
+            hudCreateStructure["Axis"].CreateCustomField("X", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
+                Color.White, 2, aryFonts[FONTS_SMALL], " X ", Color.Black, Alignment.BEFORE_CENTER, Alignment.BEFORE_RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
             // Y Select
-            hudCreateStructure["Axis"].CreateCustomField("Y", aryEffects[0], aryTextures[2],
-                Color.White, 2, aryFonts[1], " Y ", Color.Black, Alignment.CENTER, Alignment.BEFORE_RIGHT,
+            hudCreateStructure["Axis"].CreateCustomField("Y", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
+                Color.White, 2, aryFonts[FONTS_SMALL], " Y ", Color.Black, Alignment.CENTER, Alignment.BEFORE_RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
             // Z Select
-            hudCreateStructure["Axis"].CreateCustomField("Z", aryEffects[0], aryTextures[2],
-                Color.White, 2, aryFonts[1], " Z ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.BEFORE_RIGHT,
+            hudCreateStructure["Axis"].CreateCustomField("Z", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
+                Color.White, 2, aryFonts[FONTS_SMALL], " Z ", Color.Black, Alignment.BEFORE_RIGHT, Alignment.BEFORE_RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
 
             #endregion
@@ -778,33 +778,33 @@ namespace Natur
                 Alignment.RIGHT, Alignment.NONE );
             hudCreateStructure["Protrusion"].WndRect.Y = hudCreateStructure["Axis"].WndRect.Y + hudCreateStructure["Axis"].WndRect.Height;
             // Background
-            hudCreateStructure["Protrusion"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudCreateStructure["Protrusion"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudCreateStructure["Protrusion"].WndRect.Width, hudCreateStructure["Protrusion"].WndRect.Height,
                 Color.White, Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudCreateStructure["Protrusion"].CreateTextField("ConcaveTitle", aryEffects[0], aryFonts[1], "Concave",
+            hudCreateStructure["Protrusion"].CreateTextField("ConcaveTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Concave",
                 Color.White, Alignment.LEFT, Alignment.LEFT, false);
             // Concave
-            hudCreateStructure["Protrusion"].CreateImageField("Concave", aryEffects[0], aryTextures[MENU_MINUS],
+            hudCreateStructure["Protrusion"].CreateImageField("Concave", aryEffects[EFFECT_BASIC], aryTextures[MENU_MINUS],
                 (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height),
                 Color.White, Alignment.LEFT, Alignment.RIGHT, true);
             // Protrusion
-            hudCreateStructure["Protrusion"].CreateTextField("Amount", aryEffects[0], aryFonts[1], structProtrusion.ToString(),
+            hudCreateStructure["Protrusion"].CreateTextField("Amount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], structProtrusion.ToString(),
                 Color.Wheat, Alignment.CENTER, Alignment.LEFT, false);
             // Convex title
-            hudCreateStructure["Protrusion"].CreateTextField("ConvexTitle", aryEffects[0], aryFonts[1], "Convex",
+            hudCreateStructure["Protrusion"].CreateTextField("ConvexTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Convex",
                 Color.White, Alignment.RIGHT, Alignment.LEFT, false);
             // Convex
-            hudCreateStructure["Protrusion"].CreateImageField("Convex", aryEffects[0], aryTextures[MENU_PLUS],
+            hudCreateStructure["Protrusion"].CreateImageField("Convex", aryEffects[EFFECT_BASIC], aryTextures[MENU_PLUS],
                 hudCreateStructure["Protrusion"]["Concave"].DrawRect.Width, hudCreateStructure["Protrusion"]["Concave"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
             // Line
-            hudCreateStructure["Protrusion"].CreateImageField("Line", aryEffects[0], aryTextures[2],
+            hudCreateStructure["Protrusion"].CreateImageField("Line", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
                 hudCreateStructure["Protrusion"].WndRect.Width - 
                 2 * (hudCreateStructure["Protrusion"]["Convex"].DrawRect.Width + hudCreateStructure["Protrusion"].Border),
                 3, Color.White, Alignment.CENTER, Alignment.BEFORE_RIGHT, false);
             // Ticker
-            hudCreateStructure["Protrusion"].CreateImageField("Ticker", aryEffects[0], aryTextures[4],
+            hudCreateStructure["Protrusion"].CreateImageField("Ticker", aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY],
                 (int)(.2f * microRectangle.Height), (int)(.4f * microRectangle.Height),
                 Color.White, Alignment.CENTER, Alignment.RIGHT, false);
 
@@ -816,33 +816,33 @@ namespace Natur
                 (int)(hudCreateStructure.Rect.Height * 0.1f), 5, Alignment.RIGHT, Alignment.NONE );
             hudCreateStructure["Roughness"].WndRect.Y = hudCreateStructure["Protrusion"].WndRect.Y + hudCreateStructure["Protrusion"].WndRect.Height;
             // Background
-            hudCreateStructure["Roughness"].CreateImageField("Background", aryEffects[0], aryTextures[1],
+            hudCreateStructure["Roughness"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
                 hudCreateStructure["Roughness"].WndRect.Width, hudCreateStructure["Roughness"].WndRect.Height, Color.White,
                 Alignment.CENTER, Alignment.CENTER, false);
             // Title
-            hudCreateStructure["Roughness"].CreateTextField("SmoothTitle", aryEffects[0], aryFonts[1], "Smooth",
+            hudCreateStructure["Roughness"].CreateTextField("SmoothTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Smooth",
                 Color.White, Alignment.LEFT, Alignment.LEFT, false);
             // Smooth
-            hudCreateStructure["Roughness"].CreateImageField("Smooth", aryEffects[0], aryTextures[MENU_MINUS],
+            hudCreateStructure["Roughness"].CreateImageField("Smooth", aryEffects[EFFECT_BASIC], aryTextures[MENU_MINUS],
                 (int)(.4f * microRectangle.Height), (int)(.4f * microRectangle.Height),
                 Color.White, Alignment.LEFT, Alignment.RIGHT, true);
             // Roughness
-            hudCreateStructure["Roughness"].CreateTextField("Amount", aryEffects[0], aryFonts[1], structProtrusion.ToString(),
+            hudCreateStructure["Roughness"].CreateTextField("Amount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], structProtrusion.ToString(),
                 Color.Wheat, Alignment.CENTER, Alignment.LEFT, false);
             // Rough title
-            hudCreateStructure["Roughness"].CreateTextField("RoughTitle", aryEffects[0], aryFonts[1], "Rough",
+            hudCreateStructure["Roughness"].CreateTextField("RoughTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Rough",
                 Color.White, Alignment.RIGHT, Alignment.LEFT, false);
             // Rough
-            hudCreateStructure["Roughness"].CreateImageField("Rough", aryEffects[0], aryTextures[MENU_PLUS],
+            hudCreateStructure["Roughness"].CreateImageField("Rough", aryEffects[EFFECT_BASIC], aryTextures[MENU_PLUS],
                 hudCreateStructure["Roughness"]["Smooth"].DrawRect.Width, hudCreateStructure["Roughness"]["Smooth"].DrawRect.Height,
                 Color.White, Alignment.RIGHT, Alignment.RIGHT, true);
             // Line
-            hudCreateStructure["Roughness"].CreateImageField("Line", aryEffects[0], aryTextures[2],
+            hudCreateStructure["Roughness"].CreateImageField("Line", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
                 hudCreateStructure["Roughness"].WndRect.Width - 
                 2 * (hudCreateStructure["Roughness"]["Smooth"].DrawRect.Width + hudCreateStructure["Roughness"].Border),
                 3, Color.White, Alignment.CENTER, Alignment.BEFORE_RIGHT, false);
             // Ticker
-            hudCreateStructure["Roughness"].CreateImageField("Ticker", aryEffects[0], aryTextures[4],
+            hudCreateStructure["Roughness"].CreateImageField("Ticker", aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY],
                 (int)(.2f * microRectangle.Height), (int)(.4f * microRectangle.Height),
                 Color.White, Alignment.CENTER, Alignment.RIGHT, false);
 
@@ -853,11 +853,11 @@ namespace Natur
 
             hudCreateStructure.CreateWindow("Confirmation", (int)(0.4f * hudCreateStructure.Rect.Width), (int)( hudCreateStructure.Rect.Height * 0.2f ),
                 10, Alignment.RIGHT, Alignment.RIGHT );
-            hudCreateStructure["Confirmation"].CreateCustomField("Ok", aryEffects[0], aryTextures[1], Color.White, 4, 
-                aryFonts[3], "   Ok   ", Color.White, Alignment.LEFT, Alignment.RIGHT,
+            hudCreateStructure["Confirmation"].CreateCustomField("Ok", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 4, 
+                aryFonts[FONTS_LARGE], "   Ok   ", Color.White, Alignment.LEFT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
-            hudCreateStructure["Confirmation"].CreateCustomField("Cancel", aryEffects[0], aryTextures[1], Color.White, 4, 
-                aryFonts[3], " Cancel ", Color.White, Alignment.RIGHT, Alignment.RIGHT,
+            hudCreateStructure["Confirmation"].CreateCustomField("Cancel", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 4, 
+                aryFonts[FONTS_LARGE], " Cancel ", Color.White, Alignment.RIGHT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
 
             #endregion
@@ -873,7 +873,7 @@ namespace Natur
             #endregion
             #region Buttons
 
-            hudMapManager["System"].CreateImageField("ToggleTrigger", aryEffects[0], aryTextures[MENU_WND_ARROW_DOWN],
+            hudMapManager["System"].CreateImageField("ToggleTrigger", aryEffects[EFFECT_BASIC], aryTextures[MENU_WND_ARROW_DOWN],
                 microRectangle.Width, (int)(0.25f * microRectangle.Height), Color.White, Alignment.NONE, Alignment.RIGHT, true);
             hudMapManager["System"].ModifyField("ToggleTrigger", new Vector2(hudTrigger.Rect.X, hudMapManager["System"]["ToggleTrigger"].DrawRect.Y));
 
@@ -885,7 +885,7 @@ namespace Natur
 
             #region Background
 
-            hudTrigger["TriggerSelect"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+            hudTrigger["TriggerSelect"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
                 hudTrigger["TriggerSelect"].WndRect.Width, hudTrigger["TriggerSelect"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -905,7 +905,7 @@ namespace Natur
 
             #region Background
 
-            hudTrigger["Main"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+            hudTrigger["Main"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
                 hudTrigger["Main"].WndRect.Width, hudTrigger["Main"].WndRect.Height,
                 Color.White, Alignment.NONE, Alignment.NONE, false );
 
@@ -913,11 +913,11 @@ namespace Natur
             #region Selectors
 
             // Trigger
-            hudTrigger["Main"].CreateCustomField("NewTrigger", aryEffects[0], aryTextures[1],
-                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[1],
+            hudTrigger["Main"].CreateCustomField("NewTrigger", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY],
+                miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[FONTS_SMALL],
                 "New Trigger", Color.White, Alignment.LEFT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
-            hudTrigger["Main"].CreateImageField("DeleteTrigger", aryEffects[0], aryTextures[MENU_DELETE],
+            hudTrigger["Main"].CreateImageField("DeleteTrigger", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
                 (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White,
                 Alignment.RIGHT, Alignment.RIGHT, true);
 
@@ -932,7 +932,7 @@ namespace Natur
 
             #region Background
 
-            hudTrigger["CreateTrigger"].CreateImageField("Background", aryEffects[0], aryTextures[2],
+            hudTrigger["CreateTrigger"].CreateImageField("Background", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY],
                 hudTrigger["CreateTrigger"].WndRect.Width, hudTrigger["CreateTrigger"].WndRect.Height, Color.White,
                 Alignment.NONE, Alignment.NONE, false);
 
@@ -941,26 +941,26 @@ namespace Natur
             #region Selectors
 
             // Create title
-            hudTrigger["CreateTrigger"].CreateTextField("Title", aryEffects[0], aryFonts[1],
+            hudTrigger["CreateTrigger"].CreateTextField("Title", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL],
                 "Create Trigger", Color.WhiteSmoke, Alignment.CENTER, Alignment.LEFT, false);
             // Type trigger title
-            hudTrigger["CreateTrigger"].CreateTextField("TypeTitle", aryEffects[0], aryFonts[1], "Trigger Type",
+            hudTrigger["CreateTrigger"].CreateTextField("TypeTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Trigger Type",
                 Color.WhiteSmoke, Alignment.CENTER, Alignment.BEFORE_CENTER, false);
             // Command trigger
-            hudTrigger["CreateTrigger"].CreateImageField("Command", aryEffects[0], aryTextures[MENU_COMMAND], microRectangle.Width, microRectangle.Height,
+            hudTrigger["CreateTrigger"].CreateImageField("Command", aryEffects[EFFECT_BASIC], aryTextures[MENU_COMMAND], microRectangle.Width, microRectangle.Height,
                 Color.White, Alignment.BEFORE_CENTER, Alignment.CENTER, true);
             // Proximity trigger
-            hudTrigger["CreateTrigger"].CreateImageField("Proximity", aryEffects[0], aryTextures[MENU_PROXIMITY], microRectangle.Width, microRectangle.Height,
+            hudTrigger["CreateTrigger"].CreateImageField("Proximity", aryEffects[EFFECT_BASIC], aryTextures[MENU_PROXIMITY], microRectangle.Width, microRectangle.Height,
                 Color.Gray, Alignment.CENTER, Alignment.CENTER, true);
             // Timed trigger
-            hudTrigger["CreateTrigger"].CreateImageField("Timed", aryEffects[0], aryTextures[MENU_CONTINUOUS], microRectangle.Width, microRectangle.Height,
+            hudTrigger["CreateTrigger"].CreateImageField("Timed", aryEffects[EFFECT_BASIC], aryTextures[MENU_CONTINUOUS], microRectangle.Width, microRectangle.Height,
                 Color.Gray, Alignment.BEFORE_RIGHT, Alignment.CENTER, true);
             // Execute
-            hudTrigger["CreateTrigger"].CreateCustomField("Ok", aryEffects[0], aryTextures[1], miniRectangle.Width, miniRectangle.Height,
-                Color.White, aryFonts[1], "Ok",
+            hudTrigger["CreateTrigger"].CreateCustomField("Ok", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], miniRectangle.Width, miniRectangle.Height,
+                Color.White, aryFonts[FONTS_SMALL], "Ok",
                 Color.White, Alignment.BEFORE_CENTER, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
-            hudTrigger["CreateTrigger"].CreateCustomField("Cancel", aryEffects[0], aryTextures[1], miniRectangle.Width, miniRectangle.Height,
-                Color.White, aryFonts[1],
+            hudTrigger["CreateTrigger"].CreateCustomField("Cancel", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], miniRectangle.Width, miniRectangle.Height,
+                Color.White, aryFonts[FONTS_SMALL],
                 "Cancel", Color.White, Alignment.BEFORE_RIGHT, Alignment.RIGHT, Alignment.CENTER, Alignment.CENTER, true);
 
             #endregion

@@ -147,7 +147,7 @@ namespace Natur
                 storageFile.Close();
                 mapFiles.Dispose();
 
-                arySounds[1].Play();
+                arySounds[SND_DING].Play();
             }
         }
         private void SnapHuds( HUD lockedHud, string lockWindow, HUD adjustHud, string adjustWindow, SnapSide newSnap )
@@ -350,9 +350,9 @@ namespace Natur
                     hudAnimation["AnimationSelect"].NewLine();
 
                 if ( selectedAnim == lstAnimations[s] )
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[4], Color.White, 10, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
                 else
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[0], aryTextures[1], Color.White, 10, aryFonts[1], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
             }
 
             // REGRESH FRAMES, STATES
@@ -390,7 +390,7 @@ namespace Natur
                         * curAnim.Frames[s].TimePosition / curAnim.Duration ) ), ( frameRect.Y + (int)( ( frameRect.Height * 
                         1f - timeHeight ) * .5f ) ) );
 
-                    hudAnimation["FrameSelect"].CreateImageField( fieldCreate, aryEffects[0], aryTextures[6], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
+                    hudAnimation["FrameSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_FRAME], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
                     hudAnimation["FrameSelect"].ModifyField( fieldCreate, position );
 
                     bool curSelected = false;
@@ -411,7 +411,7 @@ namespace Natur
                     {
                         fieldCreate = "S" + s.ToString() + ":" + c.ToString();
 
-                        hudAnimation["StateSelect"].CreateImageField( fieldCreate, aryEffects[0], aryTextures[7], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
+                        hudAnimation["StateSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_STRUCTURE], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
                         position.Y = stateRect.Y + (int)( c * 1.2f * timeHeight );
                         hudAnimation["StateSelect"].ModifyField( fieldCreate, position );
 
@@ -458,8 +458,8 @@ namespace Natur
 
                 for ( int s = 0; s < mapNames.Length; s++ )
                 {
-                    hudMapManager["File"].CreateCustomField( mapNames[s], aryEffects[0], aryTextures[1], (int)( 0.40f * hudMapManager["File"].WndRect.Width ),
-                        (int)( 0.05f * hudMapManager["File"].WndRect.Height ), Color.Silver, aryFonts[1], mapNames[s], Color.WhiteSmoke, Alignment.NW, Alignment.NW,
+                    hudMapManager["File"].CreateCustomField( mapNames[s], aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], (int)( 0.40f * hudMapManager["File"].WndRect.Width ),
+                        (int)( 0.05f * hudMapManager["File"].WndRect.Height ), Color.Silver, aryFonts[FONTS_SMALL], mapNames[s], Color.WhiteSmoke, Alignment.NW, Alignment.NW,
                         Alignment.C, Alignment.C, true );
 
                     if ( ( s + 1 ) % 2 == 0 )
@@ -475,37 +475,37 @@ namespace Natur
             {
                 case MenuState.Normal:
                     // Transform current structure data onto render
-                    GraphicsDevice.SetRenderTarget( aryRenderTargets[0] );
+                    GraphicsDevice.SetRenderTarget( aryRenderTargets[RENDER_ACTIVE_TEX] );
                     GraphicsDevice.Clear( Color.Black );
 
-                    aryEffects[1].CurrentTechnique = aryEffects[1].Techniques["Single"];
-                    aryEffects[1].Parameters["texStart"].SetValue( structTexStart );
-                    aryEffects[1].Parameters["texDimension"].SetValue( structTexDimension );
+                    aryEffects[EFFECT_TEX_HIGHLIGHT].CurrentTechnique = aryEffects[EFFECT_TEX_HIGHLIGHT].Techniques["Single"];
+                    aryEffects[EFFECT_TEX_HIGHLIGHT].Parameters["texStart"].SetValue( structTexStart );
+                    aryEffects[EFFECT_TEX_HIGHLIGHT].Parameters["texDimension"].SetValue( structTexDimension );
 
-                    spriteBatch.Begin( SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullCounterClockwise, aryEffects[1] );
+                    spriteBatch.Begin( SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullCounterClockwise, aryEffects[EFFECT_TEX_HIGHLIGHT] );
                     spriteBatch.Draw( aryTextures[GetPaletteIndex( structPalette )], Vector2.Zero, Color.White );
                     spriteBatch.End();
 
                     GraphicsDevice.SetRenderTarget( null );
-                    hudTexture["Main"].ModifyField( "ActiveTex", aryRenderTargets[0] );
+                    hudTexture["Main"].ModifyField( "ActiveTex", aryRenderTargets[RENDER_ACTIVE_TEX] );
                     hudTexture["Main"].ModifyField( "TexPreview", aryTextures[GetPaletteIndex( structPalette )] );
 
-                    aryEffects[1].CurrentTechnique = aryEffects[1].Techniques["Basic"];
+                    aryEffects[EFFECT_TEX_HIGHLIGHT].CurrentTechnique = aryEffects[EFFECT_TEX_HIGHLIGHT].Techniques["Basic"];
                     break;
 
                 case MenuState.Create_Structure:
-                    GraphicsDevice.SetRenderTarget( aryRenderTargets[1] );
+                    GraphicsDevice.SetRenderTarget( aryRenderTargets[RENDER_CREATE_STRUCTURE] );
                     GraphicsDevice.Clear( Color.Black );
 
-                    aryEffects[2].Parameters["view"].SetValue( previewCamera.LookAt );
-                    aryEffects[2].Parameters["projection"].SetValue( projMat );
-                    aryEffects[2].Parameters["world"].SetValue( Matrix.Identity );
-                    aryEffects[2].CurrentTechnique.Passes[0].Apply();
+                    aryEffects[EFFECT_SECTOR_BASIC].Parameters["view"].SetValue( previewCamera.LookAt );
+                    aryEffects[EFFECT_SECTOR_BASIC].Parameters["projection"].SetValue( projMat );
+                    aryEffects[EFFECT_SECTOR_BASIC].Parameters["world"].SetValue( Matrix.Identity );
+                    aryEffects[EFFECT_SECTOR_BASIC].CurrentTechnique.Passes[0].Apply();
 
                     GraphicsDevice.DrawUserIndexedPrimitives( PrimitiveType.TriangleList, aryCustomVerts, 0, aryCustomVerts.Length, aryCustomInds, 0, aryCustomInds.Length / 3 );
 
                     GraphicsDevice.SetRenderTarget( null );
-                    hudCreateStructure["Preview"].ModifyField( "Background", aryRenderTargets[1] );
+                    hudCreateStructure["Preview"].ModifyField( "Background", aryRenderTargets[RENDER_CREATE_STRUCTURE] );
                     break;
             }
         }

@@ -62,16 +62,16 @@ namespace Natur
 				{
 					case ObjectType.Animation:
 						{
-							hudMapManager["ObjectInfo"].CreateTextField("PlayMode", aryEffects[0], aryFonts[1], "PlayMode", Color.White, Alignment.Left, Alignment.Left, false );
-							hudMapManager["ObjectInfo"].CreateCustomField("Forward", aryEffects[0], aryTextures[1], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[1], "Forward", Color.White, Alignment.Center, Alignment.Left, Alignment.Center, Alignment.Center, true );
-							hudMapManager["ObjectInfo"].CreateCustomField("Backward", aryEffects[0], aryTextures[1], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[1], "Backward", Color.White, Alignment.Right, Alignment.Left, Alignment.Center, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateTextField("PlayMode", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "PlayMode", Color.White, Alignment.Left, Alignment.Left, false );
+							hudMapManager["ObjectInfo"].CreateCustomField("Forward", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[FONTS_SMALL], "Forward", Color.White, Alignment.Center, Alignment.Left, Alignment.Center, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateCustomField("Backward", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[FONTS_SMALL], "Backward", Color.White, Alignment.Right, Alignment.Left, Alignment.Center, Alignment.Center, true );
 
 							if( ((Animation)selected).PlayMode == PlayMode.Forward )
 								hudMapManager["ObjectInfo"].ModifyField( "Forward", Color.White );
 							else
 								hudMapManager["ObjectInfo"].ModifyField( "Backward", Color.White );
 
-							hudMapManager["ObjectInfo"].CreateCustomField("Repeat", aryEffects[0], aryTextures[1], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[1], "Repeat", Color.White, Alignment.Left, Alignment.Center, Alignment.Center, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateCustomField("Repeat", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], imgBounds.Width, imgBounds.Height, Color.Silver, aryFonts[FONTS_SMALL], "Repeat", Color.White, Alignment.Left, Alignment.Center, Alignment.Center, Alignment.Center, true );
 
 							if( ((Animation)selected).Repeat )
 								hudMapManager["ObjectInfo"].ModifyField( "Repeat", Color.White );
@@ -79,17 +79,17 @@ namespace Natur
 						break;
 					case ObjectType.Bound:
 						{
-							hudMapManager["ObjectInfo"].CreateTextField("Elasticity", aryEffects[0], aryFonts[1], "Elasticity", Color.White, Alignment.CenterLeft, Alignment.Left, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenE", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Left, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentEAmount", aryEffects[0], aryFonts[1], ((Bound)selected).Elasticity.ToString(), Color.White, Alignment.TopRight, Alignment.Left, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseE", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Left, true );
+							hudMapManager["ObjectInfo"].CreateTextField("Elasticity", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Elasticity", Color.White, Alignment.CenterLeft, Alignment.Left, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenE", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Left, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentEAmount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((Bound)selected).Elasticity.ToString(), Color.White, Alignment.TopRight, Alignment.Left, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseE", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Left, true );
 							
-							hudMapManager["ObjectInfo"].CreateTextField("Friction", aryEffects[0], aryFonts[1], "Friction", Color.White, Alignment.CenterLeft, Alignment.CenterLeft, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenF", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.CenterLeft, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentFAmount", aryEffects[0], aryFonts[1], ((Bound)selected).Friction.ToString(), Color.White, Alignment.TopRight, Alignment.CenterLeft, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseF", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.CenterLeft, true );
+							hudMapManager["ObjectInfo"].CreateTextField("Friction", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Friction", Color.White, Alignment.CenterLeft, Alignment.CenterLeft, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenF", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.CenterLeft, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentFAmount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((Bound)selected).Friction.ToString(), Color.White, Alignment.TopRight, Alignment.CenterLeft, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseF", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.CenterLeft, true );
 
-							hudMapManager["ObjectInfo"].CreateTextField("IsLadder", aryEffects[0], aryFonts[1], "Is Ladder", Color.DarkGray, Alignment.Left, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateTextField("IsLadder", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Is Ladder", Color.DarkGray, Alignment.Left, Alignment.Center, true );
 							if( ((Bound)selected).IsLadder )
 								hudMapManager["ObjectInfo"].ModifyField( "IsLadder", Color.White );
 						}
@@ -102,28 +102,28 @@ namespace Natur
 						break;
 					case ObjectType.Spawn:
 						{
-							hudMapManager["ObjectInfo"].CreateTextField("SpawnID", aryEffects[0], aryFonts[1], "Spawn ID", Color.White, Alignment.CenterLeft, Alignment.Left, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawn", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Left, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawn", aryEffects[0], aryFonts[1], ((Spawn)selected).SpawnID.ToString(), Color.White, Alignment.TopRight, Alignment.Left, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawn", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Left, true );
+							hudMapManager["ObjectInfo"].CreateTextField("SpawnID", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Spawn ID", Color.White, Alignment.CenterLeft, Alignment.Left, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawn", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Left, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawn", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((Spawn)selected).SpawnID.ToString(), Color.White, Alignment.TopRight, Alignment.Left, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawn", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Left, true );
 							
-							hudMapManager["ObjectInfo"].CreateTextField("SpawnCount", aryEffects[0], aryFonts[1], "Count", Color.White, Alignment.CenterLeft, Alignment.Center, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawnCount", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Center, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawnCount", aryEffects[0], aryFonts[1], ((Spawn)selected).Count.ToString(), Color.White, Alignment.TopRight, Alignment.Center, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawnCount", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateTextField("SpawnCount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Count", Color.White, Alignment.CenterLeft, Alignment.Center, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawnCount", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawnCount", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((Spawn)selected).Count.ToString(), Color.White, Alignment.TopRight, Alignment.Center, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawnCount", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Center, true );
 
-							hudMapManager["ObjectInfo"].CreateTextField("SpawnDelay", aryEffects[0], aryFonts[1], "Delay", Color.White, Alignment.CenterLeft, Alignment.CenterRight, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawnDelay", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.CenterRight, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawnDelay", aryEffects[0], aryFonts[1], ((Spawn)selected).Delay.ToString(), Color.White, Alignment.TopRight, Alignment.CenterRight, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawnDelay", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.CenterRight, true );
+							hudMapManager["ObjectInfo"].CreateTextField("SpawnDelay", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Delay", Color.White, Alignment.CenterLeft, Alignment.CenterRight, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenSpawnDelay", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.CenterRight, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentSpawnDelay", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((Spawn)selected).Delay.ToString(), Color.White, Alignment.TopRight, Alignment.CenterRight, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseSpawnDelay", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.CenterRight, true );
 						}
 						break;
 					case ObjectType.Structure:
 						{
 							if( selected is InteractiveStructure )
 							{
-								hudMapManager["ObjectInfo"].CreateTextField("ObjectTitle", aryEffects[0], aryFonts[1], "Interactive Structure", Color.White, Alignment.Center, Alignment.Left, false );
-								hudMapManager["ObjectInfo"].CreateCustomField("BakeState", aryEffects[0], aryTextures[2], Color.White, 5, aryFonts[1], "Bake State", Color.White, Alignment.Center, Alignment.CenterLeft, Alignment.Center, Alignment.Center, true );
+								hudMapManager["ObjectInfo"].CreateTextField("ObjectTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Interactive Structure", Color.White, Alignment.Center, Alignment.Left, false );
+								hudMapManager["ObjectInfo"].CreateCustomField("BakeState", aryEffects[EFFECT_BASIC], aryTextures[MENU_LIGHT_GRAY], Color.White, 5, aryFonts[FONTS_SMALL], "Bake State", Color.White, Alignment.Center, Alignment.CenterLeft, Alignment.Center, Alignment.Center, true );
 							}
 						}
 						break;
@@ -134,43 +134,43 @@ namespace Natur
 							if( selTrigger is CommandTrigger )
 							{
 								triggerString = "Command Trigger";
-								hudMapManager["ObjectInfo"].CreateTextField("CommandTitle", aryEffects[0], aryFonts[1], "Command ID", Color.White, Alignment.CenterLeft, Alignment.TopRight, false );
-								hudMapManager["ObjectInfo"].CreateImageField("LessenCommand", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.TopRight, true );
-								hudMapManager["ObjectInfo"].CreateTextField("CurrentCommand", aryEffects[0], aryFonts[1], ((CommandTrigger)selTrigger).CommandIndex.ToString(), Color.White, Alignment.TopRight, Alignment.TopRight, false );
-								hudMapManager["ObjectInfo"].CreateImageField("IncreaseCommand", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.TopRight, true );
+								hudMapManager["ObjectInfo"].CreateTextField("CommandTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Command ID", Color.White, Alignment.CenterLeft, Alignment.TopRight, false );
+								hudMapManager["ObjectInfo"].CreateImageField("LessenCommand", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.TopRight, true );
+								hudMapManager["ObjectInfo"].CreateTextField("CurrentCommand", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((CommandTrigger)selTrigger).CommandIndex.ToString(), Color.White, Alignment.TopRight, Alignment.TopRight, false );
+								hudMapManager["ObjectInfo"].CreateImageField("IncreaseCommand", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.TopRight, true );
 							}
 							else if( selTrigger is ProximityTrigger )
 							{
 								triggerString = "Proximity Trigger";
-								hudMapManager["ObjectInfo"].CreateTextField("LocationTitle", aryEffects[0], aryFonts[1], "Location", Color.White, Alignment.Left, Alignment.TopRight, false );
+								hudMapManager["ObjectInfo"].CreateTextField("LocationTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Location", Color.White, Alignment.Left, Alignment.TopRight, false );
 								if( ((ProximityTrigger)selTrigger).Location == null )
-									hudMapManager["ObjectInfo"].CreateTextField("NoLocation", aryEffects[0], aryFonts[1], "NoneSelected", Color.White, Alignment.Center, Alignment.TopRight, false );
+									hudMapManager["ObjectInfo"].CreateTextField("NoLocation", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "NoneSelected", Color.White, Alignment.Center, Alignment.TopRight, false );
 								else
-									hudMapManager["ObjectInfo"].CreateImageField("LocationFound", aryEffects[0], aryTextures[MENU_ADD_LOCATION], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Center, Alignment.TopRight, true );
+									hudMapManager["ObjectInfo"].CreateImageField("LocationFound", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_LOCATION], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Center, Alignment.TopRight, true );
 								
-								hudMapManager["ObjectInfo"].CreateCustomField("CommitLocation", aryEffects[0], aryTextures[1], Color.White, 2, aryFonts[1], "Commit Location", Color.White, Alignment.Right, Alignment.TopRight, Alignment.Center, Alignment.Center, true );
+								hudMapManager["ObjectInfo"].CreateCustomField("CommitLocation", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 2, aryFonts[FONTS_SMALL], "Commit Location", Color.White, Alignment.Right, Alignment.TopRight, Alignment.Center, Alignment.Center, true );
 							}
 							else if( selTrigger is TimedTrigger )
 							{
 								triggerString = "Timed Trigger";
-								hudMapManager["ObjectInfo"].CreateTextField("DelayTitle", aryEffects[0], aryFonts[1], "Delay", Color.White, Alignment.CenterLeft, Alignment.TopRight, false );
-								hudMapManager["ObjectInfo"].CreateImageField("LessenDelay", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.TopRight, true );
-								hudMapManager["ObjectInfo"].CreateTextField("CurrentDelay", aryEffects[0], aryFonts[1], ((TimedTrigger)selTrigger).Delay.ToString(), Color.White, Alignment.TopRight, Alignment.TopRight, false );
-								hudMapManager["ObjectInfo"].CreateImageField("IncreaseDelay", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.TopRight, true );
+								hudMapManager["ObjectInfo"].CreateTextField("DelayTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Delay", Color.White, Alignment.CenterLeft, Alignment.TopRight, false );
+								hudMapManager["ObjectInfo"].CreateImageField("LessenDelay", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.TopRight, true );
+								hudMapManager["ObjectInfo"].CreateTextField("CurrentDelay", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], ((TimedTrigger)selTrigger).Delay.ToString(), Color.White, Alignment.TopRight, Alignment.TopRight, false );
+								hudMapManager["ObjectInfo"].CreateImageField("IncreaseDelay", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.TopRight, true );
 							}
-							hudMapManager["ObjectInfo"].CreateTextField("TypeTitle", aryEffects[0], aryFonts[1], triggerString, Color.White, Alignment.Center, Alignment.Top, false );
-							hudMapManager["ObjectInfo"].CreateTextField("TargetTitle", aryEffects[0], aryFonts[1], "Target", Color.White, Alignment.Left, Alignment.CenterLeft, false );
+							hudMapManager["ObjectInfo"].CreateTextField("TypeTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], triggerString, Color.White, Alignment.Center, Alignment.Top, false );
+							hudMapManager["ObjectInfo"].CreateTextField("TargetTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Target", Color.White, Alignment.Left, Alignment.CenterLeft, false );
 							if( selTrigger.TargetObject == null )
-								hudMapManager["ObjectInfo"].CreateTextField("NoTarget", aryEffects[0], aryFonts[1], "None Selected", Color.White, Alignment.Center, Alignment.CenterLeft, true );
+								hudMapManager["ObjectInfo"].CreateTextField("NoTarget", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "None Selected", Color.White, Alignment.Center, Alignment.CenterLeft, true );
 							else
-								hudMapManager["ObjectInfo"].CreateImageField("TargetFound", aryEffects[0], aryTextures[MENU_ADD_LOCATION], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Center, Alignment.CenterLeft, true );
+								hudMapManager["ObjectInfo"].CreateImageField("TargetFound", aryEffects[EFFECT_BASIC], aryTextures[MENU_ADD_LOCATION], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Center, Alignment.CenterLeft, true );
 							
-							hudMapManager["ObjectInfo"].CreateCustomField("CommitTarget", aryEffects[0], aryTextures[1], Color.White, 2, aryFonts[1], "Commit Target", Color.White, Alignment.Right, Alignment.CenterLeft, Alignment.Center, Alignment.Center, true );
+							hudMapManager["ObjectInfo"].CreateCustomField("CommitTarget", aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 2, aryFonts[FONTS_SMALL], "Commit Target", Color.White, Alignment.Right, Alignment.CenterLeft, Alignment.Center, Alignment.Center, true );
 							
-							hudMapManager["ObjectInfo"].CreateTextField("OccurrencesTitle", aryEffects[0], aryFonts[1], "Occurrences", Color.White, Alignment.CenterLeft, Alignment.Bottom, false );
-							hudMapManager["ObjectInfo"].CreateImageField("LessenOccurrences", aryEffects[0], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Bottom, true );
-							hudMapManager["ObjectInfo"].CreateTextField("CurrentOccurrences", aryEffects[0], aryFonts[1], selTrigger.Occurences.ToString(), Color.White, Alignment.TopRight, Alignment.Bottom, false );
-							hudMapManager["ObjectInfo"].CreateImageField("IncreaseOccurrences", aryEffects[0], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Bottom, true );
+							hudMapManager["ObjectInfo"].CreateTextField("OccurrencesTitle", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], "Occurrences", Color.White, Alignment.CenterLeft, Alignment.Bottom, false );
+							hudMapManager["ObjectInfo"].CreateImageField("LessenOccurrences", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_LEFT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Left, Alignment.Bottom, true );
+							hudMapManager["ObjectInfo"].CreateTextField("CurrentOccurrences", aryEffects[EFFECT_BASIC], aryFonts[FONTS_SMALL], selTrigger.Occurences.ToString(), Color.White, Alignment.TopRight, Alignment.Bottom, false );
+							hudMapManager["ObjectInfo"].CreateImageField("IncreaseOccurrences", aryEffects[EFFECT_BASIC], aryTextures[MENU_ARROW_RIGHT], imgBounds.Width, imgBounds.Height, Color.White, Alignment.Right, Alignment.Bottom, true );
 						}
 						break;
 				}
@@ -222,7 +222,7 @@ namespace Natur
 					tTexture = aryTextures[MENU_PROXIMITY];
 				else if( lstTriggers[i] is TimedTrigger )
 					tTexture = aryTextures[MENU_CONTINUOUS];
-				hudTrigger["TriggerSelect"].CreateCustomField( i.ToString( ), aryEffects[0], tTexture, snapSize, snapSize, color, aryFonts[1], "T" + i.ToString( ), Color.White, Alignment.TopLeft, Alignment.TopLeft, Alignment.Center, Alignment.Center, true );
+				hudTrigger["TriggerSelect"].CreateCustomField( i.ToString( ), aryEffects[EFFECT_BASIC], tTexture, snapSize, snapSize, color, aryFonts[FONTS_SMALL], "T" + i.ToString( ), Color.White, Alignment.TopLeft, Alignment.TopLeft, Alignment.Center, Alignment.Center, true );
 			}
 		}
 
