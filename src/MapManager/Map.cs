@@ -194,7 +194,7 @@ namespace Natur.MapManager
 
             #endregion
 
-            #region Private Methodss
+            #region Private Methods
 
             void ApplyState(MapEntity fromSelectable, ObjectState newState)
             {
@@ -243,11 +243,11 @@ namespace Natur.MapManager
                 if (fromSelectable is IPin)
                 {
                     MapEntity[] aryPinned = ((IPin)fromSelectable).Pinned;
-                    Vector3 posSum = Vector3.Zero;
+                    Vector3 oldPosition = Vector3.Zero;
 
                     if (fromSelectable is IObject)
                     {
-                        posSum = relMat.Translation;
+                        oldPosition = relMat.Translation;
                     }
 
                     for (int i = 0; i < aryPinned.Length; i++)
@@ -255,7 +255,7 @@ namespace Natur.MapManager
                         ObjectState pinnedState = newState;
                         if (aryPinned[i] is IObject)
                         {
-                            pinnedState.Position = newState.Position + (((IObject)aryPinned[i]).Position - posSum);
+                            pinnedState.Position = newState.Position + (((IObject)aryPinned[i]).Position - oldPosition);
                         }
 
                         ApplyState(aryPinned[i], pinnedState);
@@ -300,15 +300,15 @@ namespace Natur.MapManager
 
                 for (int structIndex = 0; structIndex < Structures.Count; structIndex++)
                 {
-                    PalettedStructure totalMatchStruct = Structures[structIndex];
-                    if (totalMatchStruct.StartVertex == removeStruct.StartVertex)
+                    PalettedStructure loopStruct = Structures[structIndex];
+                    if (loopStruct.StartVertex == removeStruct.StartVertex)
                     {
                         removeIndex = structIndex;
                     }
-                    else if (totalMatchStruct.StartVertex > removeStruct.StartVertex)
+                    else if (loopStruct.StartVertex > removeStruct.StartVertex)
                     {
-                        totalMatchStruct.StartVertex -= removeStruct.VertexCount;
-                        totalMatchStruct.StartIndex -= removeStruct.IndexCount;
+                        loopStruct.StartVertex -= removeStruct.VertexCount;
+                        loopStruct.StartIndex -= removeStruct.IndexCount;
                     }
                 }
 
@@ -600,14 +600,14 @@ namespace Natur.MapManager
                             break;
                         case ObjectType.Pinned:
                             PinnedStructure tempPinned = fromSelected[i] as PinnedStructure;
-                            List<MapEntity> lstPinned2 = new List<MapEntity>(tempPinned.Pinned.Length);
+                            List<MapEntity> lstPinnedCopies = new List<MapEntity>(tempPinned.Pinned.Length);
 
                             for (int j = 0; j < tempPinned.Pinned.Length; j++)
                             {
-                                lstPinned2.Add(AddObject(tempPinned.Pinned[j])[0]);
+                                lstPinnedCopies.Add(AddObject(tempPinned.Pinned[j])[0]);
                             }
 
-                            lstSelected.Add(PinObjects(lstPinned2.ToArray()));
+                            lstSelected.Add(PinObjects(lstPinnedCopies.ToArray()));
                             break;
                         case ObjectType.Relay:
                             Relay tempRelay = fromSelected[i] as Relay;
@@ -675,9 +675,9 @@ namespace Natur.MapManager
                 return newRelay;
             }
 
-            public MapEntity AddSpawn(Vector3 newPos, int commandIndex, int newCount, float newDelay)
+            public MapEntity AddSpawn(Vector3 newPos, int newSpawnID, int newCount, float newDelay)
             {
-                Spawn newSpawn = new Spawn(newPos, commandIndex, newCount, newDelay);
+                Spawn newSpawn = new Spawn(newPos, newSpawnID, newCount, newDelay);
                 Entities.Add(newSpawn);
                 this.Spawns.Add(newSpawn);
                 return newSpawn;
@@ -747,7 +747,7 @@ namespace Natur.MapManager
             /// <param name="sphereVelocity">The collider's velocity.</param>
             /// <param name="sphereFriction">The collider's friction with surface.</param>
             /// <param name="accessToTiggers">Do these collisions have access to Triggers.</param>
-            public CollisionData Collision(BoundingSphere searchSphere, Vector3 sphereVelocity, float sphereFriction, bool accessToTiggers, MapEntity referenceID)
+            public CollisionData Collision(BoundingSphere searchSphere, Vector3 sphereVelocity, float sphereFriction, bool accessToTiggers, MapEntity referenceEntity)
             {
                 bool isColliding = false;
                 List<Vector3> colDir = new List<Vector3>(3);
@@ -760,7 +760,7 @@ namespace Natur.MapManager
                 // First Find bounding boxes, handle collision
                 for (int i = 0; i < Bounds.Count; i++)
                 {
-                    if (Bounds[i] != referenceID)
+                    if (Bounds[i] != referenceEntity)
                     {
                         Vector3 vClosestFacet = Vector3.Zero;
                         float? distFromVolume = 0;
@@ -894,13 +894,11 @@ namespace Natur.MapManager
                     }
                 }
 
-                CollisionData newData = new CollisionData(isColliding,
+                return new CollisionData(isColliding,
                     colDir.ToArray(),
                     colRayDist.ToArray(),
                     colElas.ToArray(),
                     colFric.ToArray());
-
-                return newData;
             }
 
             public void CreateCollisionSphere()
@@ -1064,7 +1062,7 @@ namespace Natur.MapManager
 
             public bool Intersects(SelectableObject firstObject, SelectableObject secondObject)
             {
-                bool vISect = false;
+                bool isIntersecting = false;
 
                 if (firstObject is IDimensioned)
                 {
@@ -1091,7 +1089,7 @@ namespace Natur.MapManager
 
                         if (secondSphere.Intersects(fBox))
                         {
-                            vISect = true;
+                            isIntersecting = true;
                         }
                     }
                 }
@@ -1110,7 +1108,7 @@ namespace Natur.MapManager
                         firstSphere.Center = Vector3.Transform(firstSphere.Center, Matrix.Invert(sWorld));
                         if (sBox.Intersects(firstSphere))
                         {
-                            vISect = true;
+                            isIntersecting = true;
                         }
                     }
                     else if (secondObject is IRadial)
@@ -1118,12 +1116,12 @@ namespace Natur.MapManager
                         BoundingSphere secondSphere = new BoundingSphere(secondObject.Position, ((IRadial)secondObject).Radius);
                         if (secondSphere.Intersects(firstSphere))
                         {
-                            vISect = true;
+                            isIntersecting = true;
                         }
                     }
                 }
 
-                return vISect;
+                return isIntersecting;
             }
             
             public float IntersectsStructure(Ray searchRay, out MapEntity hitEntity)
@@ -1146,7 +1144,7 @@ namespace Natur.MapManager
 
                     if (modRay.Intersects(volume).HasValue)
                     {
-                        sectorCollisionDist = (float)modRay.Intersects(volume).Value;
+                        sectorCollisionDist = modRay.Intersects(volume).Value;
 
                         if (sectorCollisionDist < closestCollisionDist || closestCollisionDist == -1)
                         {
@@ -1162,25 +1160,25 @@ namespace Natur.MapManager
 
             public void LinkObjects(params MapEntity[] fromSelected)
             {
-                List<Relay> lstRelays = new List<Relay>();
+                List<Relay> lstSelectedRelays = new List<Relay>();
 
                 for (int i = 0; i < fromSelected.Length; i++)
                 {
                     switch (fromSelected[i].Type)
                     {
                         case ObjectType.Relay:
-                            lstRelays.Add(fromSelected[i] as Relay);
+                            lstSelectedRelays.Add(fromSelected[i] as Relay);
                             break;
                     }
                 }
 
-                for (int i = 0; i < lstRelays.Count; i++)
+                for (int i = 0; i < lstSelectedRelays.Count; i++)
                 {
-                    for (int j = 0; j < lstRelays.Count; j++)
+                    for (int j = 0; j < lstSelectedRelays.Count; j++)
                     {
                         if (i != j)
                         {
-                            lstRelays[i].LinkRelay(lstRelays[j]);
+                            lstSelectedRelays[i].LinkRelay(lstSelectedRelays[j]);
                         }
                     }
                 }
@@ -1190,20 +1188,20 @@ namespace Natur.MapManager
             {
                 for (int i = 0; i < fromSelected.Length; i++)
                 {
-                    PinnedStructure isPinned = fromSelected[i] as PinnedStructure;
-                    if (isPinned != null)
+                    PinnedStructure tempPinned = fromSelected[i] as PinnedStructure;
+                    if (tempPinned != null)
                     {
-                        for (int j = 0; j < isPinned.Pinned.Length; j++)
+                        for (int j = 0; j < tempPinned.Pinned.Length; j++)
                         {
-                            ModifyObject(newTexStart, newTexDimension, isPinned.Pinned[j]);
+                            ModifyObject(newTexStart, newTexDimension, tempPinned.Pinned[j]);
                         }
                     }
                     else
                     {
-                        PalettedStructure isStruct = fromSelected[i] as PalettedStructure;
-                        if (isStruct != null)
+                        PalettedStructure tempStructure = fromSelected[i] as PalettedStructure;
+                        if (tempStructure != null)
                         {
-                            ModifyTexCoords(isStruct, newTexStart, newTexDimension);
+                            ModifyTexCoords(tempStructure, newTexStart, newTexDimension);
                         }
                     }
                 }
@@ -1213,25 +1211,25 @@ namespace Natur.MapManager
             {
                 for (int i = 0; i < fromSelected.Length; i++)
                 {
-                    Light isLight = fromSelected[i] as Light;
-                    if (isLight != null)
+                    Light tempLight = fromSelected[i] as Light;
+                    if (tempLight != null)
                     {
                         if(!specialMod)
                         {
-                            float newInt = isLight.Intensity + intensityAmount;
-                            if (newInt > THRESH_INTENSITY)
+                            float newIntensity = tempLight.Intensity + intensityAmount;
+                            if (newIntensity > THRESH_INTENSITY)
                             {
-                                isLight.Intensity = newInt;
+                                tempLight.Intensity = newIntensity;
                             }
                             else
                             {
-                                isLight.Intensity = THRESH_INTENSITY;
+                                tempLight.Intensity = THRESH_INTENSITY;
                             }
 
                         }
                         else
                         {
-                            float newRange = isLight.Range + -intensityAmount;
+                            float newRange = tempLight.Range + -intensityAmount;
                             if (newRange > 1)
                             {
                                 newRange = 1;
@@ -1240,7 +1238,7 @@ namespace Natur.MapManager
                             {
                                 newRange = -1;
                             }
-                            isLight.Range = newRange;
+                            tempLight.Range = newRange;
                         }
                     }
                     else
@@ -1476,9 +1474,9 @@ namespace Natur.MapManager
                     InteractiveStructure interactive = fromSelected[i] as InteractiveStructure;
                     if (interactive != null)
                     {
-                        Matrix outWorld = interactive.World;
+                        Matrix prevWorld = interactive.World;
                         interactive.Reset();
-                        Matrix worldConvert = Matrix.Invert(outWorld) * interactive.World;
+                        Matrix worldConvert = Matrix.Invert(prevWorld) * interactive.World;
                         for (int j = interactive.StartVertex; j < interactive.StartVertex + interactive.VertexCount; j++)
                         {
                             CustomVD vertData = Vertices[j];
@@ -1494,8 +1492,7 @@ namespace Natur.MapManager
                         switch (fromSelected[i].Type)
                         {
                             case ObjectType.Animation:
-                                float prevPlayPos = (fromSelected[i] as Animation).PlayPosition;
-                                SetAnimation(prevPlayPos, fromSelected[i]);
+                                SetAnimation((fromSelected[i] as Animation).PlayPosition, fromSelected[i]);
                                 break;
                             case ObjectType.Trigger:
                                 Trigger tempTrigger = fromSelected[i] as Trigger;
@@ -1554,7 +1551,7 @@ namespace Natur.MapManager
 
                             if (modRay.Intersects(hitBox).HasValue)
                             {
-                                sectorCollisionDist = (float)modRay.Intersects(hitBox).Value;
+                                sectorCollisionDist = modRay.Intersects(hitBox).Value;
 
                                 if (sectorCollisionDist < closestCollisionDist || closestCollisionDist == -1)
                                 {
@@ -1568,7 +1565,7 @@ namespace Natur.MapManager
                             BoundingSphere hitSphere = new BoundingSphere(pos, (Entities[i] as IRadial).Radius);
                             if (searchRay.Intersects(hitSphere).HasValue)
                             {
-                                sectorCollisionDist = (float)searchRay.Intersects(hitSphere).Value;
+                                sectorCollisionDist = searchRay.Intersects(hitSphere).Value;
                                 if (sectorCollisionDist < closestCollisionDist || closestCollisionDist == -1)
                                 {
                                     closestCollisionDist = sectorCollisionDist;
@@ -1645,8 +1642,7 @@ namespace Natur.MapManager
 
                         if (refIndex != -1)
                         {
-                            ObjectState refState = refAnimation.GetState(refIndex, timePosition);
-                            ApplyState(fromSelected[i], refState);
+                            ApplyState(fromSelected[i], refAnimation.GetState(refIndex, timePosition));
                         }
                     }
                 }
@@ -1665,17 +1661,17 @@ namespace Natur.MapManager
 
                 for (int i = 0; i < fromSelected.Length; i++)
                 {
-                    PinnedStructure test = fromSelected[i] as PinnedStructure;
-                    if (test != null)
+                    PinnedStructure unpinStruct = fromSelected[i] as PinnedStructure;
+                    if (unpinStruct != null)
                     {
-                        for (int j = 0; j < test.Pinned.Length; j++)
+                        for (int j = 0; j < unpinStruct.Pinned.Length; j++)
                         {
-                            ((IPinnable)test.Pinned[j]).IsPinned = false;
-                            ((IPinnable)test.Pinned[j]).Pin = null;
+                            ((IPinnable)unpinStruct.Pinned[j]).IsPinned = false;
+                            ((IPinnable)unpinStruct.Pinned[j]).Pin = null;
                         }
 
-                        PinnedStructures.Remove(test);
-                        lstObjects.Add(test);
+                        PinnedStructures.Remove(unpinStruct);
+                        lstObjects.Add(unpinStruct);
                     }
                 }
 
@@ -1733,12 +1729,10 @@ namespace Natur.MapManager
                             switch (returnType.Value)
                             {
                                 case ActionType.Animation:
-                                    float animTime = (lstUpdatables[i] as Animation).PlayPosition;
-                                    SetAnimation(animTime, lstUpdatables[i]);
+                                    SetAnimation((lstUpdatables[i] as Animation).PlayPosition, lstUpdatables[i]);
                                     break;
                                 case ActionType.Trigger:
-                                    MapEntity target = (lstUpdatables[i] as Trigger).TargetObject;
-                                    ActivateObject(target);
+                                    ActivateObject((lstUpdatables[i] as Trigger).TargetObject);
                                     break;
                             }
                         }
@@ -1943,10 +1937,8 @@ namespace Natur.MapManager
                 }
             }
 
-            DimensionedStructure newStruct = new DimensionedStructure(
+            return new DimensionedStructure(
                 ObjectType.Empty, vPos, vForward, vUp, dimensionW, dimensionH, dimensionD);
-
-            return newStruct;
         }
 
         public Sector this[int sectorIndex]
@@ -1978,13 +1970,13 @@ namespace Natur.MapManager
         /// <param name="sphereVelocity">The collider's velocity.</param>
         /// <param name="sphereFriction">The collider's friction with surface.</param>
         /// <param name="accessToTiggers">Do these collisions have access to Triggers.</param>
-        public CollisionData[] Collision(BoundingSphere searchSphere, Vector3 sphereVelocity, float sphereFriction, bool accessToTiggers, SelectableObject referenceID)
+        public CollisionData[] Collision(BoundingSphere searchSphere, Vector3 sphereVelocity, float sphereFriction, bool accessToTiggers, SelectableObject referenceEntity)
         {
             List<CollisionData> arySectorData = new List<CollisionData>(2);
 
             for (int i = 0; i < lstSectors.Count; i++)
             {
-                CollisionData sectorData = lstSectors[i].Collision(searchSphere, sphereVelocity, sphereFriction, accessToTiggers, referenceID);
+                CollisionData sectorData = lstSectors[i].Collision(searchSphere, sphereVelocity, sphereFriction, accessToTiggers, referenceEntity);
                 if (sectorData.Collision)
                 {
                     arySectorData.Add(sectorData);
@@ -2632,7 +2624,7 @@ namespace Natur.MapManager
 
                 for (int i = 0; i < loopSector.Structures.Count; i++)
                 {
-                    StaticStructure tempStruct = loopSector.Structures[i] as StaticStructure;
+                    StaticStructure tempStruct = loopSector.Structures[i];
                     newStructData[i] = new StructureData(tempStruct.ID, tempStruct.Position, tempStruct.Forward, tempStruct.Up,
                         tempStruct.WRadius, tempStruct.HRadius, tempStruct.DRadius,
                         tempStruct.StartVertex, tempStruct.VertexCount, tempStruct.StartIndex, tempStruct.IndexCount,
@@ -2641,17 +2633,17 @@ namespace Natur.MapManager
 
                 for (int i = 0; i < loopSector.Interactives.Count; i++)
                 {
-                    InteractiveStructure tempInt = loopSector.Interactives[i];
-                    loopSector.ResetObject(tempInt);
-                    newStructData[loopSector.Structures.Count + i] = new StructureData(tempInt.ID, tempInt.Position, tempInt.Forward, tempInt.Up,
-                        tempInt.WRadius, tempInt.HRadius, tempInt.DRadius,
-                        tempInt.StartVertex, tempInt.VertexCount, tempInt.StartIndex, tempInt.IndexCount,
-                        tempInt.TexStart, tempInt.TexDimension, tempInt.BoundType, true);
+                    InteractiveStructure tempInteractive = loopSector.Interactives[i];
+                    loopSector.ResetObject(tempInteractive);
+                    newStructData[loopSector.Structures.Count + i] = new StructureData(tempInteractive.ID, tempInteractive.Position, tempInteractive.Forward, tempInteractive.Up,
+                        tempInteractive.WRadius, tempInteractive.HRadius, tempInteractive.DRadius,
+                        tempInteractive.StartVertex, tempInteractive.VertexCount, tempInteractive.StartIndex, tempInteractive.IndexCount,
+                        tempInteractive.TexStart, tempInteractive.TexDimension, tempInteractive.BoundType, true);
                 }
 
                 for (int i = 0; i < newPinnedData.Length; i++)
                 {
-                    PinnedStructure tempStruct = loopSector.PinnedStructures[i] as PinnedStructure;
+                    PinnedStructure tempStruct = loopSector.PinnedStructures[i];
                     MapEntity[] pinned = tempStruct.Pinned;
                     int[] indexArray = new int[pinned.Length];
                     for (int j = 0; j < indexArray.Length; j++)
@@ -2804,73 +2796,73 @@ namespace Natur.MapManager
                     }
                 }
 
-                int staticOffset;
-                int indexCopyCount;
+                int vertexOffset;
+                int indexOffset;
                 for (int i = 0; i < loopSector.Structures.Count; i++)
                 {
-                    StaticStructure tempStruct = loopSector.Structures[i] as StaticStructure;
+                    StaticStructure tempStruct = loopSector.Structures[i];
                     if (!tempStruct.IsAnimated)
                     {
-                        staticOffset = listVerts.Count;
+                        vertexOffset = listVerts.Count;
                         for (int j = tempStruct.StartVertex; j < tempStruct.StartVertex + tempStruct.VertexCount; j++)
                         {
                             listVerts.Add(loopSector.Vertices[j]);
                         }
-                        indexCopyCount = listInds.Count;
+                        indexOffset = listInds.Count;
                         for (int j = tempStruct.StartIndex; j < tempStruct.StartIndex + tempStruct.IndexCount; j++)
                         {
                             listInds.Add((short)
                                 (
-                                loopSector.Indices[j] + (staticOffset - tempStruct.StartVertex)
+                                loopSector.Indices[j] + (vertexOffset - tempStruct.StartVertex)
                                 ));
                         }
                     }
                     else
                     {
-                        staticOffset = listAniVerts.Count;
+                        vertexOffset = listAniVerts.Count;
                         for (int j = tempStruct.StartVertex; j < tempStruct.StartVertex + tempStruct.VertexCount; j++)
                         {
                             listAniVerts.Add(loopSector.Vertices[j]);
                         }
-                        indexCopyCount = listAniInds.Count;
+                        indexOffset = listAniInds.Count;
                         for (int j = tempStruct.StartIndex; j < tempStruct.StartIndex + tempStruct.IndexCount; j++)
                         {
                             listAniInds.Add((short)
                                 (
-                                loopSector.Indices[j] + (staticOffset - tempStruct.StartVertex)
+                                loopSector.Indices[j] + (vertexOffset - tempStruct.StartVertex)
                                 ));
                         }
                     }
 
                     newStructData[i] = new StructureData(tempStruct.ID, tempStruct.Position, tempStruct.Forward, tempStruct.Up,
                         tempStruct.WRadius, tempStruct.HRadius, tempStruct.DRadius,
-                        staticOffset, tempStruct.VertexCount, indexCopyCount, tempStruct.IndexCount,
+                        vertexOffset, tempStruct.VertexCount, indexOffset, tempStruct.IndexCount,
                         tempStruct.TexStart, tempStruct.TexDimension, BoundType.Null, false);
                 }
 
                 for (int i = 0; i < loopSector.Interactives.Count; i++)
                 {
-                    InteractiveStructure tempInt = loopSector.Interactives[i];
-                    loopSector.ResetObject(tempInt);
-                    staticOffset = listAniVerts.Count;
-                    for (int j = tempInt.StartVertex; j < tempInt.StartVertex + tempInt.VertexCount; j++)
+                    InteractiveStructure tempInteractive = loopSector.Interactives[i];
+                    loopSector.ResetObject(tempInteractive);
+                    vertexOffset = listAniVerts.Count;
+                    for (int j = tempInteractive.StartVertex; j < tempInteractive.StartVertex + tempInteractive.VertexCount; j++)
                     {
                         listAniVerts.Add(loopSector.Vertices[j]);
                     }
-                    indexCopyCount = listAniInds.Count;
-                    for (int j = tempInt.StartIndex; j < tempInt.StartIndex + tempInt.IndexCount; j++)
+                    indexOffset = listAniInds.Count;
+                    for (int j = tempInteractive.StartIndex; j < tempInteractive.StartIndex + tempInteractive.IndexCount; j++)
                     {
-                        listAniInds.Add((short)(loopSector.Indices[j] + (staticOffset - tempInt.StartVertex)));
+                        listAniInds.Add((short)(loopSector.Indices[j] + (vertexOffset - tempInteractive.StartVertex)));
                     }
-                    newStructData[loopSector.Structures.Count + i] = new StructureData(tempInt.ID, tempInt.Position, tempInt.Forward, tempInt.Up,
-                        tempInt.WRadius, tempInt.HRadius, tempInt.DRadius,
-                        staticOffset, tempInt.VertexCount, indexCopyCount, tempInt.IndexCount,
-                        tempInt.TexStart, tempInt.TexDimension, tempInt.BoundType, true);
+                    newStructData[loopSector.Structures.Count + i] = new StructureData(tempInteractive.ID, tempInteractive.Position, tempInteractive.Forward, tempInteractive.Up,
+                        tempInteractive.WRadius, tempInteractive.HRadius, tempInteractive.DRadius,
+                        vertexOffset, tempInteractive.VertexCount, indexOffset, tempInteractive.IndexCount,
+                        tempInteractive.TexStart, tempInteractive.TexDimension, tempInteractive.BoundType, true);
                 }
 
                 for (int i = 0; i < newPinnedData.Length; i++)
                 {
-                    PinnedStructure tempStruct = loopSector.PinnedStructures[i] as PinnedStructure;
+                    PinnedStructure tempStruct = loopSector.PinnedStructures[i];
                     MapEntity[] pinned = tempStruct.Pinned;
                     int[] indexArray = new int[pinned.Length];
                     for (int j = 0; j < indexArray.Length; j++)
