@@ -181,13 +181,13 @@ namespace Natur
                                 MapEntity ent = IsSelected(ObjectType.Animation);
                                 if (ent == null)
                                 {
-                                   MapEntity structEnt = IsSelected(ObjectType.Frame);
-                                   if (structEnt == null)
+                                   MapEntity frameEnt = IsSelected(ObjectType.Frame);
+                                   if (frameEnt == null)
                                         keepChecking = false;
                                    else
                                    {
-                                       lstPrevSelected.Add(structEnt);
-                                       RemoveSelected(structEnt);
+                                       lstPrevSelected.Add(frameEnt);
+                                       RemoveSelected(frameEnt);
                                    }
                                 }
                                 else
@@ -216,7 +216,7 @@ namespace Natur
                     if (baseMouse.LeftButton == ButtonState.Pressed && mouse.LeftButton == ButtonState.Released)
                     {
                         // Generate ray
-                        Rectangle mouseRect = new Rectangle((int)mouse.X, (int)mouse.Y, 1, 1);
+                        Rectangle mouseRect = new Rectangle(mouse.X, mouse.Y, 1, 1);
 
                         // Mediate menu
                         switch (menuState)
@@ -610,7 +610,7 @@ namespace Natur
                                                 ProcessMessage("Interactive Structures have been temporarily disabled.", null);
                                                 break;
                                             case "AddLight":
-                                                MapEntity newLight = mainMap[currentSector].AddLight(structPosition, structForward, structUp, Color.White, 1.0f, 0.0f);
+                                                MapEntity newLight = mainMap[currentSector].AddLight(structPosition, structForward, structUp, Color.White, DEFAULT_INTENSITY, 0.0f);
                                                 ClearSelected(ObjectType.Animation);
                                                 AddSelected(newLight);
                                                 break;
@@ -829,18 +829,18 @@ namespace Natur
                                         currentButtonName = hudAnimation["StateSelect"].Click(mouseRect);
                                         if (currentButtonName != null)
                                         {
-                                            Animation animSSS = IsSelected(ObjectType.Animation) as Animation;
-                                            if (animSSS != null)
+                                            Animation anim = IsSelected(ObjectType.Animation) as Animation;
+                                            if (anim != null)
                                             {
-                                                int stateIndex = -1;
                                                 int objectIndex = -1;
-                                                int semiCount = currentButtonName.IndexOf(":");
+                                                int frameIndex = -1;
+                                                int colonIndex = currentButtonName.IndexOf(":");
                                                 currentButtonName = currentButtonName.Remove(0, 1);
-                                                objectIndex = Int32.Parse(currentButtonName.Substring(0, semiCount - 1));
-                                                currentButtonName = currentButtonName.Remove(0, semiCount);
-                                                stateIndex = Int32.Parse(currentButtonName);
-                                                AnimationFrame state = animSSS.Frames[objectIndex];
-                                                AddSelected(animSSS.AnimatedObjects[stateIndex], state);
+                                                frameIndex = Int32.Parse(currentButtonName.Substring(0, colonIndex - 1));
+                                                currentButtonName = currentButtonName.Remove(0, colonIndex);
+                                                objectIndex = Int32.Parse(currentButtonName);
+                                                AnimationFrame state = anim.Frames[frameIndex];
+                                                AddSelected(anim.AnimatedObjects[objectIndex], state);
                                                 mainMap[currentSector].SetAnimationState(state.TimePosition, lstSelected.ToArray());
                                             }
                                             else
@@ -885,16 +885,16 @@ namespace Natur
                                                 if (keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt))
                                                     increaseAmt = 1f;
 
-                                                Animation animSSS = ent as Animation;
+                                                Animation anim = ent as Animation;
                                                 switch (currentButtonName)
                                                 {
                                                     case "LessenTime":
-                                                        if ((animSSS.Duration - increaseAmt) > 0)
-                                                            animSSS.Duration -= increaseAmt;
+                                                        if ((anim.Duration - increaseAmt) > 0)
+                                                            anim.Duration -= increaseAmt;
                                                         break;
 
                                                     case "IncreaseTime":
-                                                        animSSS.Duration += increaseAmt;
+                                                        anim.Duration += increaseAmt;
                                                         break;
                                                 }
                                                 UpdateAnimationView();
@@ -1088,7 +1088,7 @@ namespace Natur
                                                     structProtrusion = 0;
                                                 break;
                                             case "Convex":
-                                                structProtrusion = structProtrusion + 5; ;
+                                                structProtrusion = structProtrusion + 5;
                                                 if (structProtrusion > 100)
                                                     structProtrusion = 100f;
                                                 break;
@@ -1241,8 +1241,8 @@ namespace Natur
 
                     #region Camera Handling
                     Vector2 camTurn = JOYSTICK_SPEED *
-                        new Vector2(((float)(baseMouse.X - mouse.X)) / (float)(safeArea.Width / 2),
-                        ((float)(baseMouse.Y - mouse.Y)) / (float)(safeArea.Height / 2));
+                        new Vector2(((float)(baseMouse.X - mouse.X)) / (safeArea.Width / 2),
+                        ((float)(baseMouse.Y - mouse.Y)) / (safeArea.Height / 2));
                     if (camTurn.X != 0)
                         camera.Turn(camTurn.X);
                     if (camTurn.Y != 0)
