@@ -273,8 +273,7 @@ namespace GameComponents
             {
                 try
                 {
-                    Window ret = dctWindows[windowName];
-                    return ret;
+                    return dctWindows[windowName];
                 }
                 catch
                 {
@@ -354,8 +353,7 @@ namespace GameComponents
                 {
                     try
                     {
-                        Field ret = dctFields[fieldName];
-                        return ret;
+                        return dctFields[fieldName];
                     }
                     catch
                     {
@@ -520,9 +518,9 @@ namespace GameComponents
             /// <param name="textAlignV">Vertical Text Alignment</param>
             public void CreateCustomField(string newName, Effect newEffect, Texture2D newImage, Color newImageColor, int newPadding, SpriteFont newFont, String newText, Color newTextColor, Alignment alignH, Alignment alignV, Alignment textAlignH, Alignment textAlignV, bool isInteractive)
             {
-                Vector2 retSize = newFont.MeasureString(newText);
+                Vector2 textSize = newFont.MeasureString(newText);
                 //next: we have to make a drawRect for the button. This is where Vector2 conversions start to be important...
-                Rectangle fieldRect = new Rectangle(currentLine.X, currentLine.Y, (int)retSize.X + newPadding, (int)retSize.Y + newPadding);
+                Rectangle fieldRect = new Rectangle(currentLine.X, currentLine.Y, (int)textSize.X + newPadding, (int)textSize.Y + newPadding);
 
                 if (lineTrack)
                 {
@@ -752,9 +750,9 @@ namespace GameComponents
                         ((CustomField)dctFields[fieldName]).Image = newImage;
                         return;
                     }
-                    ImageField IF = (ImageField)dctFields[fieldName];
-                    IF.Image = newImage;
-                    dctFields[fieldName] = IF;
+                    ImageField imageField = (ImageField)dctFields[fieldName];
+                    imageField.Image = newImage;
+                    dctFields[fieldName] = imageField;
                 }
                 catch
                 {
@@ -794,19 +792,19 @@ namespace GameComponents
                 {
                     if (dctFields[fieldName] is CustomField)
                     {
-                        CustomField CF = (CustomField)dctFields[fieldName];
-                        Vector2 titleSize = CF.Font.MeasureString(newText);
-                        CF.TitleRect.Width = (int)titleSize.X;
-                        CF.TitleRect.Height = (int)titleSize.Y;
-                        CF.Text = newText;
+                        CustomField customField = (CustomField)dctFields[fieldName];
+                        Vector2 titleSize = customField.Font.MeasureString(newText);
+                        customField.TitleRect.Width = (int)titleSize.X;
+                        customField.TitleRect.Height = (int)titleSize.Y;
+                        customField.Text = newText;
                         return;
                     }
-                    TextField TF = (TextField)dctFields[fieldName];
-                    Vector2 newSize = TF.Font.MeasureString(newText);
-                    TF.DrawRect.Width = (int)newSize.X;
-                    TF.DrawRect.Height = (int)newSize.Y;
-                    TF.Text = newText;
-                    dctFields[fieldName] = TF;
+                    TextField textField = (TextField)dctFields[fieldName];
+                    Vector2 newSize = textField.Font.MeasureString(newText);
+                    textField.DrawRect.Width = (int)newSize.X;
+                    textField.DrawRect.Height = (int)newSize.Y;
+                    textField.Text = newText;
+                    dctFields[fieldName] = textField;
                 }
                 catch
                 {
