@@ -599,7 +599,7 @@ namespace Natur
                                                 AddSelected(mainMap[currentSector].AddRelay(structPosition));
                                                 break;
                                             case "AddStructure":
-                                                ClearCustomVertices();
+                                                BuildCustomVertices();
                                                 previewCamera.Position = structPosition - structForward*2.5f*CAMERA_RADIUS;
                                                 previewCamera.Forward = structForward;
                                                 previewCamera.Up = structUp;
@@ -1038,7 +1038,7 @@ namespace Natur
                                         }
                                         hudCreateStructure["BaseType"].ModifyField(structBase.ToString(), Color.White);
                                         ClearStructs(false);
-                                        ClearCustomVertices();
+                                        BuildCustomVertices();
                                     }
 
                                 }
@@ -1072,7 +1072,7 @@ namespace Natur
                                                 break;
                                         }
                                         ClearStructs(false);
-                                        ClearCustomVertices();
+                                        BuildCustomVertices();
                                     }
                                 }
                                 if (hudCreateStructure["Protrusion"].WndRect.Intersects(mouseRect))
@@ -1097,7 +1097,7 @@ namespace Natur
                                         hudCreateStructure["Protrusion"].ModifyField("Ticker", new Vector2(hudCreateStructure["Protrusion"]["Line"].DrawRect.X + (((structProtrusion / 100)) * hudCreateStructure["Protrusion"]["Line"].DrawRect.Width), hudCreateStructure["Protrusion"]["Ticker"].DrawRect.Y));
 
                                         ClearStructs(false);
-                                        ClearCustomVertices();
+                                        BuildCustomVertices();
                                     }
                                 }
                                 if (hudCreateStructure["Roughness"].WndRect.Intersects(mouseRect))
@@ -1122,7 +1122,7 @@ namespace Natur
                                         hudCreateStructure["Roughness"].ModifyField("Ticker", new Vector2(hudCreateStructure["Roughness"]["Line"].DrawRect.X + (((structRoughness / 100)) * hudCreateStructure["Roughness"]["Line"].DrawRect.Width), hudCreateStructure["Roughness"]["Ticker"].DrawRect.Y));
 
                                         ClearStructs(false);
-                                        ClearCustomVertices();
+                                        BuildCustomVertices();
                                     }
                                 }
                                 if (hudCreateStructure["Confirmation"].WndRect.Intersects(mouseRect))

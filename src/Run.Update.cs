@@ -35,8 +35,8 @@ namespace Natur
         private void RemoveSelected( params MapEntity[] aryRemove )
         {
             // Mark areas that need updating
-            bool assistAnim = false;
-            bool assistTrigger = false;
+            bool animationFlag = false;
+            bool triggerFlag = false;
 
             for ( int s = 0; s < lstSelected.Count; s++ )
             {
@@ -53,12 +53,12 @@ namespace Natur
                     switch ( lstSelected[s].Type )
                     {
                         case ObjectType.Animation: case ObjectType.Frame:
-                            assistAnim = true;
+                            animationFlag = true;
                             break;
                         case ObjectType.Bound:
                             break;
                         case ObjectType.Trigger:
-                            assistTrigger = true;
+                            triggerFlag = true;
                             break;
                     }
 
@@ -67,17 +67,17 @@ namespace Natur
                 }
             }
 
-            if ( assistAnim )
+            if ( animationFlag )
                 UpdateAnimationView();
-            if ( assistTrigger )
+            if ( triggerFlag )
                 UpdateTriggerView();
             UpdateObjectProperties();
         }
         private void RemoveSelected( params ObjectType[] aryRemoveTypes )
         {
             // Mark areas that need updating
-            bool assistAnim = false;
-            bool assistTrigger = false;
+            bool animationFlag = false;
+            bool triggerFlag = false;
 
             for ( int s = 0; s < lstSelected.Count; s++ )
             {
@@ -95,12 +95,12 @@ namespace Natur
                     {
                         case ObjectType.Animation:
                         case ObjectType.Frame:
-                            assistAnim = true;
+                            animationFlag = true;
                             break;
                         case ObjectType.Bound:
                             break;
                         case ObjectType.Trigger:
-                            assistTrigger = true;
+                            triggerFlag = true;
                             break;
                     }
 
@@ -109,9 +109,9 @@ namespace Natur
                 }
             }
 
-            if ( assistAnim )
+            if ( animationFlag )
                 UpdateAnimationView();
-            if ( assistTrigger )
+            if ( triggerFlag )
                 UpdateTriggerView();
             UpdateObjectProperties();
         }
@@ -334,11 +334,11 @@ namespace Natur
             List<Animation> lstAnimations = mainMap[currentSector].Animations;
 
             // REGRESH ANIMATIONS
-            var t = new List<string>( hudAnimation["AnimationSelect"].FieldNames );
-            for ( int s = 0; s < t.Count; s++ )
+            var animationFields = new List<string>( hudAnimation["AnimationSelect"].FieldNames );
+            for ( int s = 0; s < animationFields.Count; s++ )
             {
-                if ( t[s] != "Background" )
-                    hudAnimation["AnimationSelect"].RemoveField( t[s] );
+                if ( animationFields[s] != "Background" )
+                    hudAnimation["AnimationSelect"].RemoveField( animationFields[s] );
             }
 
             hudAnimation["AnimationSelect"].EnableLineTrack = true;
@@ -358,17 +358,17 @@ namespace Natur
             // REGRESH FRAMES, STATES
             int timeHeight = 0;
 
-            var u = new List<string>( hudAnimation["FrameSelect"].FieldNames );
-            for ( int s = 0; s < u.Count; s++ )
+            var frameFields = new List<string>( hudAnimation["FrameSelect"].FieldNames );
+            for ( int s = 0; s < frameFields.Count; s++ )
             {
-                if ( u[s] != "Background" && u[s] != "Ticker" )
-                    hudAnimation["FrameSelect"].RemoveField( u[s] );
+                if ( frameFields[s] != "Background" && frameFields[s] != "Ticker" )
+                    hudAnimation["FrameSelect"].RemoveField( frameFields[s] );
             }
-            var v = new List<string>( hudAnimation["StateSelect"].FieldNames );
-            for ( int s = 0; s < v.Count; s++ )
+            var stateFields = new List<string>( hudAnimation["StateSelect"].FieldNames );
+            for ( int s = 0; s < stateFields.Count; s++ )
             {
-                if ( v[s] != "Background" )
-                    hudAnimation["StateSelect"].RemoveField( v[s] );
+                if ( stateFields[s] != "Background" )
+                    hudAnimation["StateSelect"].RemoveField( stateFields[s] );
             }
 
             MapEntity genAnim = this.IsSelected( ObjectType.Animation );
@@ -394,8 +394,7 @@ namespace Natur
                     hudAnimation["FrameSelect"].ModifyField( fieldCreate, position );
 
                     bool curSelected = false;
-                    MapEntity curFrame = curAnim.Frames[s];
-                    if ( this.IsSelected( curFrame ) )
+                    if ( this.IsSelected( curAnim.Frames[s] ) )
                     {
                         curSelected = true;
                         hudAnimation["FrameSelect"].ModifyField( fieldCreate, Color.White );
@@ -418,8 +417,7 @@ namespace Natur
                         // Selected?
                         if ( curSelected )
                         {
-                            MapEntity curState = curAnim.AnimatedObjects[c];
-                            if ( this.IsSelected( curState ) )
+                            if ( this.IsSelected( curAnim.AnimatedObjects[c] ) )
                             {
                                 hudAnimation["StateSelect"].ModifyField( fieldCreate, Color.White );
                             }
@@ -439,11 +437,11 @@ namespace Natur
         }
         private void UpdateFileList()
         {
-            var t = new List<string>( hudMapManager["File"].FieldNames );
-            for ( int s = 0; s < t.Count; s++ )
+            var fileFields = new List<string>( hudMapManager["File"].FieldNames );
+            for ( int s = 0; s < fileFields.Count; s++ )
             {
-                if ( t[s] != "Background" && t[s] != "Title" && t[s] != "Ok" && t[s] != "Cancel" )
-                    hudMapManager["File"].RemoveField( t[s] );
+                if ( fileFields[s] != "Background" && fileFields[s] != "Title" && fileFields[s] != "Ok" && fileFields[s] != "Cancel" )
+                    hudMapManager["File"].RemoveField( fileFields[s] );
             }
 
             hudMapManager["File"].EnableLineTrack = true;

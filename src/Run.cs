@@ -247,7 +247,7 @@ namespace Natur
 
         #endregion
 
-        #region Local Single Letter Functions
+        #region Private Methods
 
         private void AddSelected(params MapManager.MapEntity[] newSelected)
         {
@@ -271,7 +271,7 @@ namespace Natur
             if (triggerFlag) { UpdateTriggerView(); }
             UpdateObjectProperties();
         }
-        private void ClearCustomVertices()
+        private void BuildCustomVertices()
         {
             Boolean affectingX = false, affectingY = false, affectingZ = false;
             float maxProtrusion = 0f;
@@ -355,7 +355,7 @@ namespace Natur
                 //Remove icons of the current type
                 for (Int32 j = 0; j < aryPreserve.Length; j++)
                 {
-                    if ((aryPreserve[j] == lstSelected[i].Type)) { canRemove = false; break; }
+                    if (aryPreserve[j] == lstSelected[i].Type) { canRemove = false; break; }
                 }
                 if (canRemove)
                 {
@@ -500,26 +500,26 @@ namespace Natur
 
         private MapManager.MapEntity IsSelected(MapManager.ObjectType searchType)
         {
-            MapManager.MapEntity flag = null;
+            MapManager.MapEntity found = null;
             for (Int32 i = 0; i < lstSelected.Count; i++)
             {
-                if (lstSelected[i].Type == searchType) { flag = lstSelected[i]; break; }
+                if (lstSelected[i].Type == searchType) { found = lstSelected[i]; break; }
             }
-            return flag;
+            return found;
         }
         private Boolean IsSelected(MapManager.MapEntity searchEntity)
         {
-            Boolean flag = false;
+            Boolean found = false;
             for (Int32 i = 0; i < lstSelected.Count; i++)
             {
-                if (lstSelected[i] == searchEntity) { flag = true; break; }
+                if (lstSelected[i] == searchEntity) { found = true; break; }
             }
-            return flag;
+            return found;
         }
 
         #endregion
 
-        #region Useless Functions
+        #region Protected Methods
 
         protected override void Initialize()
         {
@@ -546,13 +546,13 @@ namespace Natur
             mainMenuManager = new ContentManager(Content.ServiceProvider, "Content");
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
-            #region Sound State Queue
+            #region Sounds
 
             arySounds[SND_CLICK] = this.Content.Load<SoundEffect>(@"Sounds\Click");
             arySounds[SND_DING] = this.Content.Load<SoundEffect>(@"Sounds\Ding");
 
             #endregion
-            #region Font State Queue
+            #region Fonts
 
             aryFonts[FONTS_TINY] = this.Content.Load<SpriteFont>(@"Fonts\Tiny");
             aryFonts[FONTS_SMALL] = this.Content.Load<SpriteFont>(@"Fonts\Small");
@@ -560,7 +560,7 @@ namespace Natur
             aryFonts[FONTS_LARGE] = this.Content.Load<SpriteFont>(@"Fonts\Large");
 
             #endregion
-            #region Model State Queue
+            #region Models
 
             aryModels[MODEL_SPHERE] = Content.Load<Model>(@"Models\Sphere");
             aryModels[MODEL_CONE] = Content.Load<Model>(@"Models\Cone");
@@ -569,7 +569,7 @@ namespace Natur
             aryModels[MODEL_PLANE] = Content.Load<Model>(@"Models\Plane");
 
             #endregion
-            #region Effect State Queue
+            #region Effects
 
             aryEffects[EFFECT_BASIC] = Content.Load<Effect>(@"Effects\hudBasic");
             aryEffects[EFFECT_TEX_HIGHLIGHT] = Content.Load<Effect>(@"Effects\hudTexHighligh");
