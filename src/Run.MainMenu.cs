@@ -501,7 +501,7 @@ namespace Natur
                 miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ FONTS_SMALL ], "New Animation",
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
             hudAnimation["AnimationControl"].CreateImageField("DeleteAnimation", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
-                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+                miniRectangle.Height, miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             // Frames
@@ -509,7 +509,7 @@ namespace Natur
                 miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[ FONTS_SMALL ], "New Frame", 
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true );
             hudAnimation["AnimationControl"].CreateImageField("DeleteFrame", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
-                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+                miniRectangle.Height, miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             // Structures
@@ -517,7 +517,7 @@ namespace Natur
                 miniRectangle.Width, miniRectangle.Height, Color.White, aryFonts[FONTS_SMALL], "Link Object",
                 Color.White, Alignment.NONE, Alignment.NONE, Alignment.CENTER, Alignment.CENTER, true);
             hudAnimation["AnimationControl"].CreateImageField("UnlinkStructure", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
-                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
+                miniRectangle.Height, miniRectangle.Height, Color.White, Alignment.NONE, Alignment.NONE, true);
             hudAnimation["AnimationControl"].NewLine();
 
             #endregion
@@ -918,7 +918,7 @@ namespace Natur
                 "New Trigger", Color.White, Alignment.LEFT, Alignment.RIGHT,
                 Alignment.CENTER, Alignment.CENTER, true);
             hudTrigger["Main"].CreateImageField("DeleteTrigger", aryEffects[EFFECT_BASIC], aryTextures[MENU_DELETE],
-                (int)miniRectangle.Height, (int)miniRectangle.Height, Color.White,
+                miniRectangle.Height, miniRectangle.Height, Color.White,
                 Alignment.RIGHT, Alignment.RIGHT, true);
 
             #endregion

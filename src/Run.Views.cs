@@ -184,9 +184,9 @@ namespace Natur
 			else
 				hudMapManager["Sectors"].ModifyField( "IsVisible", Color.Gray );
 
-			float stress = (float)CustomVD.VertexDeclaration.VertexStride * mainMap[currentSector].Vertices.Count / 1024000f;
-			stress = (float)Math.Floor( (stress * 100) + 0.5f ) / 100;
-			hudMapManager["Sectors"].ModifyField( "Vertices", stress.ToString());
+			float vertexBufferSize = (float)CustomVD.VertexDeclaration.VertexStride * mainMap[currentSector].Vertices.Count / 1024000f;
+			vertexBufferSize = (float)Math.Floor( (vertexBufferSize * 100) + 0.5f ) / 100;
+			hudMapManager["Sectors"].ModifyField( "Vertices", vertexBufferSize.ToString());
 		}
 
 		// Sets up the Selection of Triggers for the Add Trigger Panel
