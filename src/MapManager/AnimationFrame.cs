@@ -32,8 +32,7 @@ namespace Natur.MapManager
             {
                 copyStates[index] = new ObjectState( States[index].Position, States[index].Forward, States[index].Up );
             }
-            AnimationFrame output = new AnimationFrame( TimePosition, copyStates );
-            return output;
+            return new AnimationFrame( TimePosition, copyStates );
         }
 
         public AnimationFrame Clone( float newTimePosition )
@@ -43,8 +42,7 @@ namespace Natur.MapManager
             {
                 copyStates[index] = new ObjectState( States[index].Position, States[index].Forward, States[index].Up );
             }
-            AnimationFrame output = new AnimationFrame( newTimePosition, copyStates );
-            return output;
+            return new AnimationFrame( newTimePosition, copyStates );
         }
 
         #endregion Public Methods

@@ -148,11 +148,11 @@ namespace Natur.MapManager
 		public float Range;
 
 		public LightData() { }
-		public LightData(int newID, Vector3 newPosition, Vector3 neForward, Vector3 newUp, Color newColor, float newIntensity, float newRange)
+		public LightData(int newID, Vector3 newPosition, Vector3 newForward, Vector3 newUp, Color newColor, float newIntensity, float newRange)
 		{
 			this.ID = newID;
 			this.Position = newPosition;
-			this.Forward = neForward;
+			this.Forward = newForward;
 			this.Up = newUp;
 			this.Color = newColor;
 			this.Intensity = newIntensity;
@@ -278,7 +278,7 @@ namespace Natur.MapManager
 		public bool IsLadder;
 
 		public BoundData() { }
-		public BoundData(int newID, Vector3 newPosition, bool isLadder, float newDimensions)
+		public BoundData(int newID, Vector3 newPosition, bool isLadder, float newRadius)
 		{
 			this.ID = newID;
 			this.Position = newPosition;
@@ -286,7 +286,7 @@ namespace Natur.MapManager
 			this.Up = Vector3.Up;
 			this.IsLadder = isLadder;
 
-			this.aryDimensions = new float[1] { newDimensions };
+			this.aryDimensions = new float[1] { newRadius };
 		}
 		public BoundData(int newID, Vector3 newPosition, Vector3 newForward, Vector3 newUp, bool isLadder, params float[] newDimensions)
 		{
@@ -309,13 +309,13 @@ namespace Natur.MapManager
 		public int[] PinnedObjects;
 
 		public PinnedData() { }
-		public PinnedData(int newID, Vector3 newPos, Vector3 newForward, Vector3 newUp, int[] newStructureIndices)
+		public PinnedData(int newID, Vector3 newPos, Vector3 newForward, Vector3 newUp, int[] newPinnedObjects)
 		{
 			this.ID = newID;
 			this.Position = newPos;
 			this.Forward = newForward;
 			this.Up = newUp;
-			this.PinnedObjects = newStructureIndices;
+			this.PinnedObjects = newPinnedObjects;
 		}
 	}
 	#endregion
