@@ -1,4 +1,4 @@
-// Stand-in for WinForms' MessageBox, which does not run with MonoGame on these machines: it writes the text to standard error.
+// Stand-in for WinForms' MessageBox, which runs only on Windows: it writes the text to standard error.
 namespace System.Windows.Forms
 {
     public static class MessageBox

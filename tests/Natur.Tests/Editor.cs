@@ -2,6 +2,7 @@
 // owns them, with clicks and key releases fed through Run's own ProcessInput.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -71,8 +72,7 @@ namespace Natur.Tests
 
         public object Call( string method, params object[] args )
         {
-            MethodInfo info = typeof( Run ).GetMethod( method, FLAGS, null, Array.ConvertAll( args, arg => arg.GetType() ), null );
-            return info.Invoke( Game, args );
+            return typeof( Run ).GetMethod( method, FLAGS, null, Array.ConvertAll( args, arg => arg.GetType() ), null ).Invoke( Game, args );
         }
 
         public HUD Hud( string field )
@@ -132,9 +132,9 @@ namespace Natur.Tests
             get { return Get<Map>( "mainMap" ); }
         }
 
-        public System.Collections.Generic.List<MapEntity> Selected
+        public List<MapEntity> Selected
         {
-            get { return Get<System.Collections.Generic.List<MapEntity>>( "lstSelected" ); }
+            get { return Get<List<MapEntity>>( "lstSelected" ); }
         }
 
         public Map.Sector Sector
@@ -159,7 +159,7 @@ namespace Natur.Tests
         private static readonly BlockingCollection<Action> work = StartThread();
 
         // Every editor stays referenced: a Game finalized off the game thread would free its window and device there.
-        private static readonly System.Collections.Generic.List<Run> games = new System.Collections.Generic.List<Run>();
+        private static readonly List<Run> games = new List<Run>();
 
         private static BlockingCollection<Action> StartThread()
         {

@@ -16,7 +16,7 @@ using Xunit;
 namespace Natur.Tests
 {
     /// <summary>
-    /// One test a job of JOBS.md, through Run as a user drives it.
+    /// One test for each task the editor offers, through Run as a user drives it.
     /// </summary>
     public class JobTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Natur.Tests
 {
     /// <summary>
-    /// The rules of Map and its objects that the jobs rest on.
+    /// The rules of Map and its objects that the editor's tasks rest on.
     /// </summary>
     public class MapRuleTests
     {
