@@ -26,7 +26,7 @@ namespace Natur
         private void ProcessMessage( string displayText, MessageConfirm confirmCall )
         {
             hudMapManager["Message"].ModifyField( "Text", displayText );
-            hudMapManager["Message"].ModifyField( "Text", Alignment.C, Alignment.C );
+            hudMapManager["Message"].ModifyField( "Text", Alignment.Center, Alignment.Center );
             hudMapManager["Message"].IsVisible = true;
             menuState = MenuState.Message;
 
@@ -350,9 +350,9 @@ namespace Natur
                     hudAnimation["AnimationSelect"].NewLine();
 
                 if ( selectedAnim == lstAnimations[s] )
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_BLUE_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.Min, Alignment.Min, Alignment.Center, Alignment.Center, true );
                 else
-                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    hudAnimation["AnimationSelect"].CreateCustomField( s.ToString(), aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], Color.White, 10, aryFonts[FONTS_SMALL], currentSector.ToString() + ":" + s.ToString(), Color.White, Alignment.Min, Alignment.Min, Alignment.Center, Alignment.Center, true );
             }
 
             // REGRESH FRAMES, STATES
@@ -390,7 +390,7 @@ namespace Natur
                         * curAnim.Frames[s].TimePosition / curAnim.Duration ) ), ( frameRect.Y + (int)( ( frameRect.Height * 
                         1f - timeHeight ) * .5f ) ) );
 
-                    hudAnimation["FrameSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_FRAME], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
+                    hudAnimation["FrameSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_FRAME], timeHeight, timeHeight, Color.Silver, Alignment.Min, Alignment.Min, true );
                     hudAnimation["FrameSelect"].ModifyField( fieldCreate, position );
 
                     bool curSelected = false;
@@ -410,7 +410,7 @@ namespace Natur
                     {
                         fieldCreate = "S" + s.ToString() + ":" + c.ToString();
 
-                        hudAnimation["StateSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_STRUCTURE], timeHeight, timeHeight, Color.Silver, Alignment.NW, Alignment.NW, true );
+                        hudAnimation["StateSelect"].CreateImageField( fieldCreate, aryEffects[EFFECT_BASIC], aryTextures[MENU_ANIMATION_STRUCTURE], timeHeight, timeHeight, Color.Silver, Alignment.Min, Alignment.Min, true );
                         position.Y = stateRect.Y + (int)( c * 1.2f * timeHeight );
                         hudAnimation["StateSelect"].ModifyField( fieldCreate, position );
 
@@ -427,7 +427,7 @@ namespace Natur
 
                     // TIMING
                     hudAnimation["TimeControl"].ModifyField( "Length", curAnim.Duration.ToString() + " s" );
-                    hudAnimation["TimeControl"].ModifyField( "Length", Alignment.C, Alignment.SE );
+                    hudAnimation["TimeControl"].ModifyField( "Length", Alignment.Center, Alignment.Max );
                 }
 
                 // Play Ticker
@@ -457,8 +457,8 @@ namespace Natur
                 for ( int s = 0; s < mapNames.Length; s++ )
                 {
                     hudMapManager["File"].CreateCustomField( mapNames[s], aryEffects[EFFECT_BASIC], aryTextures[MENU_DARK_GRAY], (int)( 0.40f * hudMapManager["File"].WndRect.Width ),
-                        (int)( 0.05f * hudMapManager["File"].WndRect.Height ), Color.Silver, aryFonts[FONTS_SMALL], mapNames[s], Color.WhiteSmoke, Alignment.NW, Alignment.NW,
-                        Alignment.C, Alignment.C, true );
+                        (int)( 0.05f * hudMapManager["File"].WndRect.Height ), Color.Silver, aryFonts[FONTS_SMALL], mapNames[s], Color.WhiteSmoke, Alignment.Min, Alignment.Min,
+                        Alignment.Center, Alignment.Center, true );
 
                     if ( ( s + 1 ) % 2 == 0 )
                         hudMapManager["File"].NewLine();

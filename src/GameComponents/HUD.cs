@@ -916,9 +916,7 @@ namespace GameComponents
         ThreeFourths = 7,
         Max = 8,
         Above = 9,
-        NONE = None, BEFORE_LEFT = Below, LEFT = Min, AFTER_LEFT = OneThird, BEFORE_CENTER = OneFourth, CENTER = Center, AFTER_CENTER = TwoThirds, BEFORE_RIGHT = ThreeFourths, RIGHT = Max,
-        Left = Min, TopLeft = Min, Top = Min, CenterLeft = OneThird, CenterRight = TwoThirds, TopRight = Center, Right = Max, Bottom = Max,
-        NW = Min, C = Center, SE = Max
+        NONE = None, BEFORE_LEFT = Below, LEFT = Min, AFTER_LEFT = OneThird, BEFORE_CENTER = OneFourth, CENTER = Center, AFTER_CENTER = TwoThirds, BEFORE_RIGHT = ThreeFourths, RIGHT = Max
     }
     /// <summary>
     /// Lists the acceptable types of fields for a HUD window.

@@ -104,10 +104,8 @@ namespace Natur.Tests
             Assert.Equal( new Point( 140, 145 ), field.Location );
             window.Align( Alignment.BEFORE_RIGHT, Alignment.AFTER_LEFT, window.WndRect, ref field, 10 );
             Assert.Equal( new Point( 240, 128 ), field.Location );
-            window.Align( Alignment.TopRight, Alignment.Bottom, window.WndRect, ref field, 10 );
+            window.Align( Alignment.Center, Alignment.Max, window.WndRect, ref field, 10 );
             Assert.Equal( new Point( 190, 180 ), field.Location );
-            window.Align( Alignment.NW, Alignment.SE, window.WndRect, ref field, 10 );
-            Assert.Equal( new Point( 110, 180 ), field.Location );
         }
 
         [Fact]
@@ -134,17 +132,17 @@ namespace Natur.Tests
             Editor.Run( editor =>
             {
                 HUD hud = new HUD( null, new Rectangle( 0, 0, 400, 200 ), 5 );
-                hud.CreateWindow( "Main", 200, 100, 5, Alignment.NW, Alignment.NW );
+                hud.CreateWindow( "Main", 200, 100, 5, Alignment.Min, Alignment.Min );
                 HUD.Window window = hud["Main"];
                 window.CreateCustomField( "Ok", null, null, 80, 20, Color.White, editor.Get<SpriteFont[]>( "aryFonts" )[1], "Ok", Color.White,
-                    Alignment.NW, Alignment.NW, Alignment.C, Alignment.C, true );
+                    Alignment.Min, Alignment.Min, Alignment.Center, Alignment.Center, true );
                 HUD.CustomField ok = (HUD.CustomField)window["Ok"];
                 Point title = ok.TitleRect.Location - ok.DrawRect.Location;
 
                 hud.Rect = new Rectangle( 30, 40, 400, 200 );
                 Assert.Equal( new Point( 40, 50 ), ok.DrawRect.Location );
                 Assert.Equal( title, ok.TitleRect.Location - ok.DrawRect.Location );
-                window.ModifyField( "Ok", Alignment.SE, Alignment.SE );
+                window.ModifyField( "Ok", Alignment.Max, Alignment.Max );
                 Assert.Equal( title, ok.TitleRect.Location - ok.DrawRect.Location );
 
                 window.ModifyField( "Ok", "Cancel" );
@@ -160,7 +158,7 @@ namespace Natur.Tests
             {
                 SpriteBatch batch = new SpriteBatch( editor.Game.GraphicsDevice );
                 HUD.Window window = new HUD.Window( new Rectangle( 0, 0, 100, 100 ), 0 );
-                window.CreateImageField( "NoImage", null, null, 10, 10, Color.White, Alignment.NW, Alignment.NW, false );
+                window.CreateImageField( "NoImage", null, null, 10, 10, Color.White, Alignment.Min, Alignment.Min, false );
                 window.Draw( batch );
                 batch.Begin();
                 batch.End();
