@@ -1,4 +1,4 @@
-// Stand-in for the XNA content pipeline's IntermediateSerializer, which is not served for MonoGame: it writes and reads
+// Stand-in for the XNA content pipeline's IntermediateSerializer, which MonoGame does not have: it writes and reads
 // the object as XML through System.Xml's XmlSerializer.
 using System.Xml;
 using System.Xml.Serialization;
