@@ -2804,34 +2804,14 @@ namespace Natur.MapManager
                     if (!tempStruct.IsAnimated)
                     {
                         vertexOffset = listVerts.Count;
-                        for (int j = tempStruct.StartVertex; j < tempStruct.StartVertex + tempStruct.VertexCount; j++)
-                        {
-                            listVerts.Add(loopSector.Vertices[j]);
-                        }
                         indexOffset = listInds.Count;
-                        for (int j = tempStruct.StartIndex; j < tempStruct.StartIndex + tempStruct.IndexCount; j++)
-                        {
-                            listInds.Add((short)
-                                (
-                                loopSector.Indices[j] + (vertexOffset - tempStruct.StartVertex)
-                                ));
-                        }
+                        CopyGeometry(loopSector, tempStruct, listVerts, listInds);
                     }
                     else
                     {
                         vertexOffset = listAniVerts.Count;
-                        for (int j = tempStruct.StartVertex; j < tempStruct.StartVertex + tempStruct.VertexCount; j++)
-                        {
-                            listAniVerts.Add(loopSector.Vertices[j]);
-                        }
                         indexOffset = listAniInds.Count;
-                        for (int j = tempStruct.StartIndex; j < tempStruct.StartIndex + tempStruct.IndexCount; j++)
-                        {
-                            listAniInds.Add((short)
-                                (
-                                loopSector.Indices[j] + (vertexOffset - tempStruct.StartVertex)
-                                ));
-                        }
+                        CopyGeometry(loopSector, tempStruct, listAniVerts, listAniInds);
                     }
 
                     newStructData[i] = new StructureData(tempStruct.ID, tempStruct.Position, tempStruct.Forward, tempStruct.Up,
@@ -2845,15 +2825,8 @@ namespace Natur.MapManager
                     InteractiveStructure tempInteractive = loopSector.Interactives[i];
                     loopSector.ResetObject(tempInteractive);
                     vertexOffset = listAniVerts.Count;
-                    for (int j = tempInteractive.StartVertex; j < tempInteractive.StartVertex + tempInteractive.VertexCount; j++)
-                    {
-                        listAniVerts.Add(loopSector.Vertices[j]);
-                    }
                     indexOffset = listAniInds.Count;
-                    for (int j = tempInteractive.StartIndex; j < tempInteractive.StartIndex + tempInteractive.IndexCount; j++)
-                    {
-                        listAniInds.Add((short)(loopSector.Indices[j] + (vertexOffset - tempInteractive.StartVertex)));
-                    }
+                    CopyGeometry(loopSector, tempInteractive, listAniVerts, listAniInds);
                     newStructData[loopSector.Structures.Count + i] = new StructureData(tempInteractive.ID, tempInteractive.Position, tempInteractive.Forward, tempInteractive.Up,
                         tempInteractive.WRadius, tempInteractive.HRadius, tempInteractive.DRadius,
                         vertexOffset, tempInteractive.VertexCount, indexOffset, tempInteractive.IndexCount,
@@ -2879,6 +2852,22 @@ namespace Natur.MapManager
             }
             newMapData.arySectorData = newSectorData;
             return newMapData;
+        }
+
+        /// <summary>
+        /// Copies a structure's vertices and indices to the end of the lists, its indices moved onto the copied vertices.
+        /// </summary>
+        private static void CopyGeometry(Sector fromSector, PalettedStructure fromStruct, List<CustomVD> toVertices, List<short> toIndices)
+        {
+            int vertexOffset = toVertices.Count;
+            for (int j = fromStruct.StartVertex; j < fromStruct.StartVertex + fromStruct.VertexCount; j++)
+            {
+                toVertices.Add(fromSector.Vertices[j]);
+            }
+            for (int j = fromStruct.StartIndex; j < fromStruct.StartIndex + fromStruct.IndexCount; j++)
+            {
+                toIndices.Add((short)(fromSector.Indices[j] + (vertexOffset - fromStruct.StartVertex)));
+            }
         }
 
         /// <summary>
